@@ -1,0 +1,18 @@
+using CubLink.Diagnostics;
+using OrderCentral.Xamarin.Droid.Diagnostics;
+using OrderCentral.Xamarin.Interfaces;
+using TinyIoC;
+
+namespace OrderCentral.Xamarin.Droid.DependencyServices
+{
+    /// <summary>
+    /// Registers SerilogLoggerProvider as the ILoggerProvider in the given container.
+    /// </summary>
+    class SerilogProviderDependencyService : ISerilogProviderDependencyService
+    {
+        public void ProvideLoggerType(TinyIoCContainer contaier)
+        {
+            contaier.Register<ILoggerProvider, SerilogLoggerProvider>();
+        }
+    }
+}
