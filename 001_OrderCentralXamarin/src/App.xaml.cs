@@ -8,7 +8,7 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.Services.NavigationService;
 using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.ViewModels;

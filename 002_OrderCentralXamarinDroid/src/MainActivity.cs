@@ -19,7 +19,7 @@ using Android.Graphics;
 using Android.Views;
 using Android.Provider;
 using AndroidX.Core.Content;
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using Firebase.Installations;
 using Firebase.Messaging;
 using Acr.UserDialogs;

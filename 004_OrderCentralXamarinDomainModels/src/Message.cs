@@ -24,6 +24,12 @@ namespace OrderCentral.Xamarin.Domain.Models.Message
     {
         TMS = 0,
         HdbCore = 1,
+        /// <summary>
+        /// The names the services and view models use: TMS messages carry deliveries.
+        /// </summary>
+        Delivery = TMS,
+        TMSDocument = TMS,
+        Message = HdbCore,
     }
 
     public enum MessageSubType
@@ -32,6 +38,14 @@ namespace OrderCentral.Xamarin.Domain.Models.Message
         ItemInfo = 1,
         MaintenanceInfo = 2,
         SaleStop = 3,
+        /// <summary>
+        /// The names the services and view models use for the same sub-kinds.
+        /// </summary>
+        Other = OtherInfo,
+        Message = OtherInfo,
+        Marketing = ItemInfo,
+        Customer = MaintenanceInfo,
+        Supplier = SaleStop,
     }
 
     /// <summary>

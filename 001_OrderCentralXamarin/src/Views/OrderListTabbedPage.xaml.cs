@@ -4,7 +4,7 @@
  * instances of the page. Appearing and disappearing are passed on to a ViewModelBase binding
  * context.
  */
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.ViewModels.Base;
 using System;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-using CubLink.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.Droid.Diagnostics;
 using OrderCentral.Xamarin.Interfaces;
 using TinyIoC;

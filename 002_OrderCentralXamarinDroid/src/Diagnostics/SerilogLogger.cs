@@ -1,4 +1,4 @@
-using CubLink.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using Serilog;
 using System;
 
@@ -7,7 +7,7 @@ namespace OrderCentral.Xamarin.Droid.Diagnostics
     /// <summary>
     /// Adapts the CubLink ILogger interface onto a Serilog logger.
     /// </summary>
-    public class SerilogLogger : CubLink.Diagnostics.ILogger
+    public class SerilogLogger : OrderCentral.Xamarin.Common.Diagnostics.ILogger
     {
         private readonly Serilog.ILogger logger;
 

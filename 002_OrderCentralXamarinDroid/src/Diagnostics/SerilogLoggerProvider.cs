@@ -1,4 +1,4 @@
-using CubLink.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
@@ -36,18 +36,18 @@ namespace OrderCentral.Xamarin.Droid.Diagnostics
 			}			
 		}
 
-		public CubLink.Diagnostics.ILogger Create(string name)
+		public OrderCentral.Xamarin.Common.Diagnostics.ILogger Create(string name)
 		{
 			var logger = Log.ForContext("SourceContext", name);
 
 			return new SerilogLogger(logger);
 		}
 
-		public CubLink.Diagnostics.ILogger Create()
+		public OrderCentral.Xamarin.Common.Diagnostics.ILogger Create()
 		{
 			// Takes the class name from the stack frame three levels up, so this must be called
 			// directly from a fixed wrapper depth.
-			string name = CubLink.Diagnostics.Logger.GetClassFullName(3);
+			string name = OrderCentral.Xamarin.Common.Diagnostics.Logger.GetClassFullName(3);
 			var logger = Log.ForContext("SourceContext", name);
 
 			return new SerilogLogger(logger);

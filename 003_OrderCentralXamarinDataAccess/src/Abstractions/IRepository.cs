@@ -34,6 +34,13 @@ namespace OrderCentral.Xamarin.DataAccess.Abstractions
         /// </summary>
         Error,
         Insert,
-        Update
+        Update,
+        /// <summary>
+        /// The names the services use for the same three outcomes.
+        /// </summary>
+        None = Error,
+        Added = Insert,
+        Inserted = Insert,
+        Updated = Update
     }
 }

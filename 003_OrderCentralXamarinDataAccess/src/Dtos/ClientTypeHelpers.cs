@@ -29,7 +29,7 @@ namespace OrderCentral.Xamarin.DataAccess.Dtos
 
     public static class ClientTypeHelpers
     {
-        public static ClientType ConvertFromString(string os)
+        public static ClientType ConvertFromString(this string os)
         {
             // A null os throws here, because ToLower is called on it directly.
             switch (os.ToLower())

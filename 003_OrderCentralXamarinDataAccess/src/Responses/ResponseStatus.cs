@@ -9,6 +9,10 @@ namespace OrderCentral.Xamarin.DataAccess.Responses
     public enum ResponseStatus
     {
         Success = 0,
+        /// <summary>
+        /// The name the proxy checks replies against; the same value as Success.
+        /// </summary>
+        Ok = Success,
         Warning = 1,
         Error = 2,
         Information = 3

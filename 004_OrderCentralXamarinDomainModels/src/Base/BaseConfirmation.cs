@@ -11,6 +11,11 @@ namespace OrderCentral.Xamarin.Domain.Models.Base
         Information = 1,
         Warning = 2,
         Error = 3,
+        /// <summary>
+        /// The names the label service uses.
+        /// </summary>
+        Ok = Success,
+        Fatal = Error,
     }
 
     public abstract class BaseConfirmation
@@ -30,7 +35,7 @@ namespace OrderCentral.Xamarin.Domain.Models.Base
         /// Lower-cases the input, then accepts full names or first letters, so "W" gives Warning.
         /// Any other text, such as "pending", gives Success, and null throws.
         /// </summary>
-        public static ConfirmationStatus ConvertFrom(string confirmationStatus)
+        public static ConfirmationStatus ConvertFrom(this string confirmationStatus)
         {
             switch (confirmationStatus.ToLower())
             {

@@ -15,7 +15,15 @@ namespace OrderCentral.Xamarin.Domain.Models.Order
         PendingConfirmation = 1,
         Confirmed = 2,
 
-        Error = 10
+        Error = 10,
+
+        /// <summary>
+        /// The names the services and view models use: not sent yet, and sent and confirmed.
+        /// </summary>
+        Active = NotSent,
+        Ready = NotSent,
+        Unsent = NotSent,
+        Sent = Confirmed
     }
 
     public class Order : IBaseEntity<int>, IBaseOrder

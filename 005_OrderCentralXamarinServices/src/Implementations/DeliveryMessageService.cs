@@ -9,7 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CubLink.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using Newtonsoft.Json;
 using OrderCentral.Xamarin.DataAccess;
 using OrderCentral.Xamarin.DataAccess.Abstractions;

@@ -57,7 +57,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
                     {
                         // Append creates the file when it is absent and adds to its end, so
                         // repeated writes build up instead of replacing earlier content.
-                        using (var stream = File.Open(uri, FileMode.Append))
+                        using (var stream = File.Open(uri, System.IO.FileMode.Append))
                         {
                             using (var writer = new BinaryWriter(stream))
                             {

@@ -8,7 +8,7 @@
  * CreateInventory and AddInventoryRowToInventory. Most public methods catch exceptions, log them
  * and return an error result, an empty list or null instead of throwing.
  */
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Linq;

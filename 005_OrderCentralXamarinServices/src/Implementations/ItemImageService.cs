@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.DataAccess;
 using OrderCentral.Xamarin.DataAccess.Abstractions;
 using OrderCentral.Xamarin.Domain.Models;

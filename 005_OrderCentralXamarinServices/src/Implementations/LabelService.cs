@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.DataAccess;
 using OrderCentral.Xamarin.DataAccess.Abstractions;
 using OrderCentral.Xamarin.DataAccess.Dtos;

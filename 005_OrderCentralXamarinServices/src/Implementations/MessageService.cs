@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.DataAccess;
 using OrderCentral.Xamarin.DataAccess.Abstractions;
 using OrderCentral.Xamarin.DataAccess.Dtos;
@@ -133,7 +133,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
             {
                 // Only an error message containing this exact text leads to one token renewal and
                 // a single retry; any other error message ends the sync with false.
-                if (response.ErrorMessage.Contains("Unathorized"))
+                if (response.ErrorMessage.Contains("Unauthorized"))
                 {
                     //Invalid token, renew login and retry
                     logger.LogError(

@@ -7,7 +7,7 @@
  * update. Create, update and delete each send a one-template list, and their server and repository
  * work sits in try blocks that log failures and return them as failed results.
  */
-using MelleLin.Diagnostics;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.DataAccess;
 using OrderCentral.Xamarin.DataAccess.Abstractions;
 using OrderCentral.Xamarin.DataAccess.Dtos;

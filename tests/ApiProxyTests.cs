@@ -1,0 +1,58 @@
+using System.Linq;
+using System.Threading.Tasks;
+using NUnit.Framework;
+using OrderCentral.Xamarin.DataAccess.Dtos;
+using OrderCentral.Xamarin.DataAccess.Implementations;
+using OrderCentral.Xamarin.DataAccess.Requests;
+
+namespace OrderCentral.Tests
+{
+    public class ApiProxyTests
+    {
+        private OrderCentralApiProxy Proxy() => new OrderCentralApiProxy(new RestRepository(), StubServerHost.Address);
+
+        [Test]
+        public async Task LoginAnswersTheStoreAndRefusesAWrongKey()
+        {
+            var ok = await Proxy().Login(new LoginRequest { CustomerId = "C100", SharedKey = "store-key-100" });
+            var refused = await Proxy().Login(new LoginRequest { CustomerId = "C100", SharedKey = "wrong" });
+
+            Assert.That(ok.Result.StoreId, Is.EqualTo("S100"));
+            Assert.That(refused.HasError, Is.True);
+            Assert.That(refused.ErrorMessage, Does.Contain("wrong shared key"));
+        }
+
+        [Test]
+        public async Task ItemsArePagedFromTheCursorAndMappedByBarcode()
+        {
+            var request = new GetItemsRequest { StoreId = "S100", SharedKey = "store-key-100", BatchSize = 5, FromItemId = "2002" };
+            var count = await Proxy().GetItemsCountAsync(new GetItemsCountRequest { StoreId = "S100", SharedKey = "store-key-100" });
+            var page = await Proxy().GetItemsAsync(request);
+
+            Assert.That(count.Result, Is.EqualTo(12));
+            Assert.That(page.Result.Select(i => i.ItemId), Is.EqualTo(new[] { "2003", "2004", "3001", "3002", "3003" }));
+            Assert.That(page.Result[0].Id, Is.EqualTo("7311070362018"));
+        }
+
+        [Test]
+        public async Task AnUnknownItemInAnOrderGetsAnErrorLine()
+        {
+            var order = new OrderDto { StoreId = "S100", Lines = new[] { new OrderItemDto { ItemId = "1001", Quantity = 2 }, new OrderItemDto { ItemId = "9999", Quantity = 1 } }.ToList() };
+            var result = await Proxy().RegisterOrderAsync(new RegisterOrderRequest { StoreId = "S100", SharedKey = "store-key-100", Order = order });
+
+            Assert.That(result.Result.Lines.Select(l => l.Status), Is.EqualTo(new[] { "S", "E" }));
+        }
+
+        [Test]
+        public async Task MessagesNeedATokenFromAuthenticate()
+        {
+            var request = new GetMessagesRequest { StoreId = "S100", CustomerId = "C100" };
+            var token = await Proxy().GetTokenForMessagesApi(new GetTokenForMessagesApiRequest { Username = "S100", Password = "store-key-100" }, StubServerHost.Address);
+            var messages = await Proxy().GetMessages(request, StubServerHost.Address, token);
+            var refused = await Proxy().GetMessages(request, StubServerHost.Address, "stale");
+
+            Assert.That(messages.Result.Select(m => m.MessageId), Is.EquivalentTo(new[] { "M1", "M2", "M3" }));
+            Assert.That(refused.ErrorMessage, Does.Contain("Unauthorized"));
+        }
+    }
+}
