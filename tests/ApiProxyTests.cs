@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using NUnit.Framework;
@@ -53,6 +55,42 @@ namespace OrderCentral.Tests
 
             Assert.That(messages.Result.Select(m => m.MessageId), Is.EquivalentTo(new[] { "M1", "M2", "M3" }));
             Assert.That(refused.ErrorMessage, Does.Contain("Unauthorized"));
+        }
+            private const string Store = "S100", Key = "store-key-100";
+
+        [Test]
+        public async Task TemplatesAreCreatedUpdatedListedAndDeleted()
+        {
+            var template = new OrderTemplateDto { Name = "Dairy", Items = new List<OrderTemplateRowDto> { new OrderTemplateRowDto { ItemId = "1001", Quantity = 4 } } };
+            var created = (await Proxy().CreateOrderTemplates(new CrudOrderTemplatesRequest { StoreId = Store, SharedKey = Key, Templates = new List<OrderTemplateDto> { template } })).Result.Templates.Single();
+            created.Name = "Dairy weekly";
+            await Proxy().UpdateOrderTemplates(new CrudOrderTemplatesRequest { StoreId = Store, SharedKey = Key, Templates = new List<OrderTemplateDto> { created } });
+            var listed = (await Proxy().GetOrderTemplates(new GetOrderTemplatesRequest { StoreId = Store, SharedKey = Key })).Result.Templates;
+            await Proxy().DeleteOrderTemplates(new CrudOrderTemplatesRequest { StoreId = Store, SharedKey = Key, Templates = new List<OrderTemplateDto> { created } });
+            var afterDelete = (await Proxy().GetOrderTemplates(new GetOrderTemplatesRequest { StoreId = Store, SharedKey = Key })).Result.Templates;
+
+            Assert.That(listed.Single(t => t.Id == created.Id).Name, Is.EqualTo("Dairy weekly"));
+            Assert.That(afterDelete.Single(t => t.Id == created.Id).DeletedOnUtc, Is.Not.Null);
+        }
+
+        [Test]
+        public async Task ASentInventoryComesBackInTheHistory()
+        {
+            var inventory = new InventoryDto { Name = "Shelf 4", Lines = new List<InventoryLineDto> { new InventoryLineDto { ItemId = "2001", Quantity = 7 } } };
+            await Proxy().RegisterInventoryAsync(new RegisterInventoryRequest { StoreId = Store, SharedKey = Key, Inventory = inventory });
+            var history = await Proxy().GetInventoryHistory(new GetInventoryHistoryRequest { StoreId = Store, SharedKey = Key, ClosedAfterDays = 30 });
+
+            Assert.That(history.Result.Inventories.Any(i => i.Name == "Shelf 4" && i.Lines.Single().Quantity == 7), Is.True);
+        }
+
+        [Test]
+        public async Task TheClientLogIsKeptByTheServer()
+        {
+            var result = await Proxy().SendClientLogAsync(new StoreClientLogRequest { StoreId = Store, SharedKey = Key, SerialNumber = "device-9", Data = "log line" });
+            var kept = Directory.GetFiles(Path.Combine(StubServerHost.Folder, "server-logs"), "*device-9*");
+
+            Assert.That(result.Result, Is.True);
+            Assert.That(File.ReadAllText(kept.Single()), Is.EqualTo("log line"));
         }
     }
 }
