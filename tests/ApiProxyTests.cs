@@ -92,5 +92,29 @@ namespace OrderCentral.Tests
             Assert.That(result.Result, Is.True);
             Assert.That(File.ReadAllText(kept.Single()), Is.EqualTo("log line"));
         }
+            [Test]
+        public async Task ImagesArePagedAfterTheLastOneReceived()
+        {
+            var first = await Proxy().GetItemImagesAsync(new GetItemImagesRequest { StoreId = Store, SharedKey = Key, BatchSize = 1 });
+            var next = await Proxy().GetItemImagesAsync(new GetItemImagesRequest { StoreId = Store, SharedKey = Key, BatchSize = 1, FromItemId = first.Result[0].Id, LastUpdated = first.Result[0].UpdatedOnUtc });
+
+            var count = await Proxy().GetItemImagesCountAsync(new GetImagesCountRequest { StoreId = Store, SharedKey = Key });
+
+            Assert.That(count.Result, Is.EqualTo(2));
+            Assert.That(first.Result.Concat(next.Result).Select(i => i.Id), Is.EqualTo(new[] { "1001", "2001" }));
+        }
+
+        [Test]
+        public async Task ASentOrderAndLabelOrderAreAnsweredPerRowAndTheOrderIsInTheHistory()
+        {
+            var order = new OrderDto { TemplateName = "history check", Lines = new List<OrderItemDto> { new OrderItemDto { ItemId = "3001", Quantity = 3 } } };
+            var labels = new LabelOrderDto { Lines = new List<LabelLineDto> { new LabelLineDto { ItemId = "1002", PriceOrFactor = 1 }, new LabelLineDto { ItemId = "0000", PriceOrFactor = 1 } } };
+            await Proxy().RegisterOrderAsync(new RegisterOrderRequest { StoreId = Store, SharedKey = Key, Order = order });
+            var label = await Proxy().RegisterLabelAsync(new RegisterLabelRequest { StoreId = Store, SharedKey = Key, LabelOrder = labels });
+            var history = await Proxy().GetOrderHistory(new GetOrderHistoryRequest { StoreId = Store, SharedKey = Key, ClosedAfterDays = 7 });
+
+            Assert.That(label.Result.Lines.Select(l => l.Status), Is.EqualTo(new[] { "S", "E" }));
+            Assert.That(history.Result.Orders.Single(o => o.TemplateName == "history check").Lines.Single().ItemId, Is.EqualTo("3001"));
+        }
     }
 }
