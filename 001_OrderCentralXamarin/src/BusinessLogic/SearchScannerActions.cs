@@ -4,7 +4,6 @@
  * before the page navigates back. The order-editing hooks inherited from GenericScannerActions are
  * empty here, and saving completes at once with true.
  */
-using OrderCentral.Xamarin.Common.ExtensionMethods;
 using OrderCentral.Xamarin.Domain.Models;
 using OrderCentral.Xamarin.Domain.Models.Base;
 using OrderCentral.Xamarin.Interfaces;

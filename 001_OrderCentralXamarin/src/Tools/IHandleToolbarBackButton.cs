@@ -1,7 +1,6 @@
 /*
  * Lets a page set up its toolbar, with a force flag passed through.
  */
-using OrderCentral.Xamarin.Views.Base;
 using Xamarin.Forms;
 
 namespace OrderCentral.Xamarin.Tools

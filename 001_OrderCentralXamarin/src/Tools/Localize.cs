@@ -22,7 +22,7 @@ namespace OrderCentral.Xamarin.Tools
 
         public static string GetString(string key, string comment)
         {
-            var ret = new ResourceManager("OrderCentral.Localization", typeof(Localize).GetTypeInfo().Assembly);
+            var ret = new ResourceManager("OrderCentral.Xamarin.Resources.Localization", typeof(Localize).GetTypeInfo().Assembly);
 
             return ret.GetString(key, ci);
         }

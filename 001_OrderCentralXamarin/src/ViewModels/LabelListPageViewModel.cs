@@ -18,8 +18,6 @@ using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.ViewModels.Base;
 using System.Linq;
 using OrderCentral.Xamarin.Domain.Models.Inventory;
-using OrderCentral.Xamarin.Domain.Models.Route;
-using OrderCentral.Xamarin.Domain.Models.Sales;
 using OrderCentral.Xamarin.Domain.Models.Label;
 
 namespace OrderCentral.Xamarin.ViewModels

@@ -12,7 +12,6 @@ using OrderCentral.Xamarin.Common;
 using OrderCentral.Xamarin.Domain.Models;
 using OrderCentral.Xamarin.Domain.Models.Base;
 using OrderCentral.Xamarin.Domain.Models.Order;
-using OrderCentral.Xamarin.Interfaces.Services;
 using OrderCentral.Xamarin.Resources;
 using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.ViewModels.BaseListOfItems;

@@ -9,12 +9,8 @@
 using OrderCentral.Xamarin.Common;
 using OrderCentral.Xamarin.Domain.Models;
 using OrderCentral.Xamarin.Domain.Models.Order;
-using OrderCentral.Xamarin.Domain.Models.OrderSend;
-using OrderCentral.Xamarin.Domain.Services;
-using OrderCentral.Xamarin.Interfaces.Services;
 using OrderCentral.Xamarin.Resources;
 using OrderCentral.Xamarin.Services.Abstractions;
-using OrderCentral.Xamarin.Services.Rest;
 using OrderCentral.Xamarin.Tools;
 using OrderCentral.Xamarin.ViewModels.Base;
 using System;

@@ -11,14 +11,8 @@ namespace OrderCentral.Xamarin.Views
   using global::Xamarin.Forms;
   using global::Xamarin.Forms.Xaml;
 
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class BarcodeScannerPage : ContentPage
   {
-    public BarcodeScannerPage()
-    {
-      InitializeComponent();
-    }
-
     private DataTemplate CreateScannedItemTemplate()
     {
       // The factory runs once per cell that is created, so each cell gets its own controls and

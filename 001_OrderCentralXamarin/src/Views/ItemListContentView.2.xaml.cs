@@ -11,15 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace OrderCentral.Xamarin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItemListContentView : ContentView
     {
-        public ItemListContentView()
-        {
-            Debug.Log("##### ItemListContentView 0 #####");
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             var orderItemTemplate = new DataTemplate(CreateOrderItemCell);

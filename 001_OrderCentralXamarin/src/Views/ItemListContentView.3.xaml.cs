@@ -13,7 +13,6 @@ using OrderCentral.Xamarin.Tools;
 
 namespace OrderCentral.Xamarin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItemListContentView : ContentView
     {
         /// <summary>

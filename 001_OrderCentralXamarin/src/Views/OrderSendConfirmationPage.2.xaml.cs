@@ -4,22 +4,15 @@
  */
 namespace OrderCentral.Xamarin.Views
 {
-    using OrderCentral.Xamarin.Effects;
     using OrderCentral.Xamarin.Tools;
     using OrderCentral.Xamarin.ViewModels;
     using global::Xamarin.Forms;
     using global::Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderSendConfirmationPage
         : ContentPage
     {
-        private OrderSendConfirmationViewModel cOrderSendConfirmationViewModel;
-
-        public OrderSendConfirmationPage()
-        {
-            this.InitializeComponent();
-        }
+        private OrderSendConfirmationPageViewModel cOrderSendConfirmationPageViewModel;
 
         protected override void OnAppearing()
         {
@@ -27,7 +20,7 @@ namespace OrderCentral.Xamarin.Views
 
             // The as cast leaves the field null when the binding context is not this view model
             // type.
-            this.cOrderSendConfirmationViewModel = this.BindingContext as OrderSendConfirmationViewModel;
+            this.cOrderSendConfirmationPageViewModel = this.BindingContext as OrderSendConfirmationPageViewModel;
         }
     }
 }

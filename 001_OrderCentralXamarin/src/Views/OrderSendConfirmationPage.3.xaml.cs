@@ -5,10 +5,7 @@
  */
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using OrderCentral.Xamarin.Domain.Enums;
-using OrderCentral.Xamarin.Domain.Models.Auxiliary;
 using OrderCentral.Xamarin.Services;
-using OrderCentral.Xamarin.Services.Interfaces;
 using OrderCentral.Xamarin.ViewModels;
 using OrderCentral.Xamarin.Tools;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
@@ -19,7 +16,7 @@ namespace OrderCentral.Xamarin.Views
     {
         #region Datasources
                 
-        DataTemplate lineItemDataTemplate = new DataTemplate(() =>
+        internal static readonly DataTemplate lineItemDataTemplate = new DataTemplate(() =>
         {
             ViewCell viewCell = new ViewCell
             {

@@ -10,16 +10,9 @@ using Xamarin.Forms.Xaml;
 
 namespace OrderCentral.Xamarin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderSendConfirmationPage : ContentPage
     {
-        public OrderSendConfirmationPage()
-        {
-            // Loads the compiled XAML, so elements declared there are only usable after this call.
-            InitializeComponent();
-        }
-
-        private sealed class OrderLineTemplate
+        internal sealed class OrderLineTemplate
         {
             internal object LoadDataTemplate()
             {

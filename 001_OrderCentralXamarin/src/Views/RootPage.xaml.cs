@@ -11,11 +11,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using OrderCentral.Xamarin.CustomViews;
 using FFImageLoading.Forms;
-using OrderCentral.Xamarin.Helpers;
 using Acr.UserDialogs;
 using OrderCentral.Xamarin.ViewModels.Base;
 using OrderCentral.Xamarin.Services.NavigationService;
-using OrderCentral.Xamarin.Services.UpdateService;
 
 namespace OrderCentral.Xamarin.Views
 {
