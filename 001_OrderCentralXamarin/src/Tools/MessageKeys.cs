@@ -2,7 +2,7 @@
  * String keys for MessagingCenter messages, so senders and subscribers share one spelling.
  * MessagingCenter matches on a key's value, not on its field name.
  */
-namespace OrderCentral.Xamarin.Tools
+namespace OrderCentral.Xamarin.Constants
 {
     public class MessageKeys
     {

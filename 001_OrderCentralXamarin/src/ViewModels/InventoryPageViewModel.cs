@@ -233,5 +233,10 @@ namespace OrderCentral.Xamarin.ViewModels
         {
             _inventoryService.SaveInventoryRow(_selectedItem.ParentItem as InventoryRow);
         }
+
+        protected override void AddSearchRow(BusinessLogic.SearchRow row)
+        {
+            _inventoryService.AddInventoryRowToInventory(_currentOrder as Inventory, row.ToInventoryRow(), true);
+        }
     }
 }

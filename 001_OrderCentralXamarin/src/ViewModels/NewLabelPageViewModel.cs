@@ -193,6 +193,11 @@ namespace OrderCentral.Xamarin.ViewModels
             _labelService.SaveLabelRow(_selectedItem.ParentItem as LabelRow);
         }
 
+        protected override void AddSearchRow(BusinessLogic.SearchRow row)
+        {
+            _labelService.AddOrderRowToOrder(_currentOrder as LabelOrder, row.ToLabelRow(), true);
+        }
+
         #endregion
     }
 }

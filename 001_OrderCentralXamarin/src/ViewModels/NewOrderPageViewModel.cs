@@ -263,5 +263,10 @@ namespace OrderCentral.Xamarin.ViewModels
             // Saves only the selected row, not the whole order.
             _orderService.SaveOrderRow(_selectedItem.ParentItem as OrderRow);
         }
+
+        protected override void AddSearchRow(BusinessLogic.SearchRow row)
+        {
+            _orderService.AddOrderRowToOrder(_currentOrder as Order, row.ToOrderRow(), true);
+        }
     }
 }

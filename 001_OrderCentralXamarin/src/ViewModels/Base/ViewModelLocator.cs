@@ -51,6 +51,7 @@ namespace OrderCentral.Xamarin.ViewModels.Base
             container.Register<IDeliveryMessageService, DeliveryMessageService>();
             container.Register<IMessageService, MessageService>();
             container.Register<IMessageHandler, MessageHandler>();
+            container.Register<IBarcodeScannerHandler, BarcodeScannerHandler>();
         }
 
         public static bool GetAutoWireViewModel(BindableObject bindable)

@@ -424,6 +424,7 @@ namespace OrderCentral.Xamarin.ViewModels.BaseListOfItems
             _temporaryNewQuantity = -1;
             _temporaryNewPrice = -1;
             UpdateScanButton();
+            MessagingCenter.Subscribe<object, BusinessLogic.SearchRow>(this, Constants.MessageKeys.SearchScanItemSelected, (sender, row) => AddSearchRow(row));
             await NavigationService.NavigateToAsync<SearchPageViewModel>(_currentOrder, false);
         }
 
@@ -545,6 +546,7 @@ namespace OrderCentral.Xamarin.ViewModels.BaseListOfItems
         /// and count notifications afterwards.
         /// </summary>
         protected abstract void DeleteItemFromOrder(IBaseOrder currentOrder, IBaseRow row);
+        protected abstract void AddSearchRow(BusinessLogic.SearchRow row);
         #endregion abstract methods
     }
 }

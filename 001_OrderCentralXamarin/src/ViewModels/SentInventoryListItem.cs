@@ -1,0 +1,17 @@
+/*
+ * One sent inventory in the sent tab: its title, its row count, the colour of its status and the
+ * confirmation it shows when tapped.
+ */
+using OrderCentral.Xamarin.Domain.Models.Inventory;
+using Xamarin.Forms;
+
+namespace OrderCentral.Xamarin.ViewModels
+{
+    internal class SentInventoryListItem
+    {
+        public string Title { get; set; }
+        public int NumberOfRows { get; set; }
+        public Color StatusColor { get; set; }
+        public InventoryConfirmation Parent { get; set; }
+    }
+}
