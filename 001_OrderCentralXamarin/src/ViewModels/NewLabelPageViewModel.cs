@@ -172,7 +172,7 @@ namespace OrderCentral.Xamarin.ViewModels
             if (_temporaryNewQuantity < 0 && _temporaryNewPrice == -1) // no temporary value entered, fire scanning instead
             {
                 ProductDetailVisible = false;
-                await NavigationService.NavigateToAsync<BarcodeScannerPageViewModel>(new LabelingScannerActions(_currentOrder, _itemService, _labelService, _settingsService, DialogService));
+                await NavigationService.NavigateToAsync<BarcodeScannerPageViewModel>(new LabelingScannerActions(_currentOrder, _itemService, _labelService, _settingsService, DialogService), false);
             }
             else
             {

@@ -18,6 +18,13 @@ namespace OrderCentral.Xamarin.Views
 	{
 		private sealed partial class aa
 		{
+			private readonly object[] parentValues;
+
+			public aa(params object[] parentValues)
+			{
+				this.parentValues = parentValues;
+			}
+
 			/// <summary>
 			/// Returns the finished ViewCell as object, building a fresh set of controls on every
 			/// call.
@@ -156,7 +163,7 @@ namespace OrderCentral.Xamarin.Views
 				{
 					// Only providers whose resources are already created are checked, and the
 					// first match wins, so nearer entries override later ones.
-					if (value is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var resource))
+					if (value is VisualElement provider && provider.Resources.TryGetValue(key, out var resource))
 						return resource;
 				}
 				// Application resources are consulted last, only when no entry in parentValues has

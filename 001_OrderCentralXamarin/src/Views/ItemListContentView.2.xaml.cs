@@ -7,12 +7,20 @@ using OrderCentral.Xamarin.Behaviors;
 using OrderCentral.Xamarin.CustomViews;
 using OrderCentral.Xamarin.Tools;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace OrderCentral.Xamarin.Views
 {
     public partial class ItemListContentView : ContentView
     {
+        private ItemListContentView PageBody;
+        private DatePicker DeliveryDatePicker;
+        private ListView ItemsList;
+        private ProductDetailContentPage ProductDetail;
+
+        private object CreateLabelAndInventoryItemCell() => new ag(this).LoadDataTemplate();
+
         private void InitializeComponent()
         {
             var orderItemTemplate = new DataTemplate(CreateOrderItemCell);
@@ -149,6 +157,8 @@ namespace OrderCentral.Xamarin.Views
             mainGrid.Children.Add(iconizedButton);
 
             PageBody = this;
+            NameScope.SetNameScope(this, new NameScope());
+            NameScope.GetNameScope(this).RegisterName("PageBody", PageBody);
             DeliveryDatePicker = deliveryDatePicker;
             ItemsList = itemsList;
             ProductDetail = productDetail;

@@ -19,7 +19,7 @@ namespace OrderCentral.Xamarin.Views
         /// Each call creates a new, independent set of controls. Nothing is shared between calls
         /// except the application resources and the PageBody lookup.
         /// </summary>
-        internal object LoadDataTemplate()
+        private object CreateOrderItemCell()
         {
                 var viewCell = new ViewCell();
 

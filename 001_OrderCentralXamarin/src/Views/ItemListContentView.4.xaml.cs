@@ -19,6 +19,13 @@ namespace OrderCentral.Xamarin.Views
 	{
 		private sealed partial class ag
 		{
+			private readonly object[] parentValues;
+
+			public ag(params object[] parentValues)
+			{
+				this.parentValues = parentValues;
+			}
+
 			internal object LoadDataTemplate()
 			{
 				var viewCell = new ViewCell();

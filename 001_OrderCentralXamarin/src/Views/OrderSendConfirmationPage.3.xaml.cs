@@ -9,6 +9,7 @@ using OrderCentral.Xamarin.Services;
 using OrderCentral.Xamarin.ViewModels;
 using OrderCentral.Xamarin.Tools;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace OrderCentral.Xamarin.Views
 {
