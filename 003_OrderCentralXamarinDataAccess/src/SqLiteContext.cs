@@ -17,7 +17,7 @@ namespace OrderCentral.Xamarin.DataAccess
     public abstract class SqLiteContext : ISqLiteContext
     {
         public string Name => "OrderCentral.db3";
-        public string Path => Connection?.DatabasePath;
+        string ISqLiteContext.Path => Connection?.DatabasePath;
         public SQLiteConnection Connection { get; protected set; }
 
         protected void Initialize()
