@@ -31,6 +31,8 @@ namespace OrderCentral.Xamarin.Desktop
 
         public static void Main(string[] args)
         {
+            // The app keeps its settings, database and log in the personal folder, which a device has.
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
             var typeIndex = Array.IndexOf(args, "--type");
             var notificationType = typeIndex >= 0 && typeIndex + 1 < args.Length ? args[typeIndex + 1] : "-1";
             var console = new DesktopConsole();

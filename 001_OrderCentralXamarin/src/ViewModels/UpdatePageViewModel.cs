@@ -2,7 +2,8 @@
  * Update page: runs the sync steps of the update service one after the other (modules, items,
  * store items, item images when images are on, order and inventory history, order templates and
  * the client log upload) when the page appears or the button is tapped, showing the overall
- * progress. The first failed step stops the run and its error is shown.
+ * progress, and the roles of the loaded modules for the menu. A failed step does not stop the
+ * others; the errors are shown at the end.
  */
 using OrderCentral.Xamarin.DataAccess;
 using OrderCentral.Xamarin.Resources;
@@ -10,6 +11,7 @@ using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.ViewModels.Base;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -21,11 +23,13 @@ namespace OrderCentral.Xamarin.ViewModels
     {
         private readonly IUpdateService _updateService;
         private readonly ISettingsService _settingsService;
+        private readonly IModuleService _moduleService;
         private double _progress;
         private string _progressText = "";
 
-        public UpdatePageViewModel(IUpdateService updateService, ISettingsService settingsService)
+        public UpdatePageViewModel(IUpdateService updateService, ISettingsService settingsService, IModuleService moduleService)
         {
+            _moduleService = moduleService;
             _updateService = updateService;
             _settingsService = settingsService;
             IconizedButtonTapped = new Command(async () => await RunUpdate());
@@ -78,6 +82,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 async p => (await _updateService.SendClientLog()).ErrorMessage
             };
 
+            var errors = new List<string>();
             for (var i = 0; i < steps.Count; i++)
             {
                 var step = i;
@@ -85,16 +90,18 @@ namespace OrderCentral.Xamarin.ViewModels
                 var error = await steps[step](new Progress<int>(percent => ShowProgress(step, percent)));
                 if (!string.IsNullOrEmpty(error))
                 {
-                    ProgressText = error;
-                    IsBusy = false;
-                    await DialogService.ShowAlertAsync(error, Localization.Warning, Localization.OK);
-                    return;
+                    errors.Add(error);
                 }
             }
 
             Progress = 1;
-            ProgressText = $"{Localization.NumberOfItems}: {itemCount}";
+            ProgressText = string.Join("\n", new[] { $"{Localization.NumberOfItems}: {itemCount}" }.Concat(errors));
             IsBusy = false;
+            MessagingCenter.Send<object, int>(this, "UserRolesFetched", _moduleService.GetUserRoles());
+            if (errors.Count > 0)
+            {
+                await DialogService.ShowAlertAsync(string.Join("\n", errors), Localization.Warning, Localization.OK);
+            }
         }
 
         private void ShowProgress(int step, int percent)

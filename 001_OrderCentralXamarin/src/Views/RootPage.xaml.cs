@@ -39,6 +39,9 @@ namespace OrderCentral.Xamarin.Views
             {
                 IsPresented = true;
             });
+            // A new login brings the full update of the local data.
+            MessagingCenter.Subscribe<object, bool>(this, "UserHasLoggedIn", (sender, useItemImages) =>
+                ViewModelLocator.Resolve<INavigationService>().NavigateToAsync<UpdatePageViewModel>(true));
         }
 
         void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
