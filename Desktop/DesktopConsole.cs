@@ -315,7 +315,8 @@ namespace OrderCentral.Xamarin.Desktop
 
         private void Describe(Element element, Element root, StringBuilder text, string indent)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            // A panel slid out of the screen (the product detail when closed) is not shown.
+            if (element is VisualElement visual && (!visual.IsVisible || Math.Abs(visual.TranslationX) >= 1000))
                 return;
             var name = XamlName(element);
             switch (element)
@@ -349,6 +350,8 @@ namespace OrderCentral.Xamarin.Desktop
                     return;
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     var caption = name ?? string.Join(" ", Labels(view));
+                    if (caption.Length == 0)
+                        caption = BindingPath(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), TapGestureRecognizer.CommandProperty);
                     Add("tap", caption, element, $"button [{caption}]", text, indent);
                     return;
             }
@@ -432,6 +435,14 @@ namespace OrderCentral.Xamarin.Desktop
                     return label.Text;
             }
             return null;
+        }
+
+        /// <summary>The path a property is bound to, such as the command of an icon-only button.</summary>
+        private static string BindingPath(BindableObject bindable, BindableProperty property)
+        {
+            var context = typeof(BindableObject).GetMethod("GetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bindable, new object[] { property });
+            var binding = context?.GetType().GetField("Binding")?.GetValue(context) as Binding;
+            return binding?.Path;
         }
 
         /// <summary>The x:Name of an element: the field of its XAML root that holds it.</summary>
