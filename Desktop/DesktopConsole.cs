@@ -24,6 +24,16 @@ namespace OrderCentral.Xamarin.Desktop
         private readonly List<(string Kind, string Name, Element Element, object Item)> _targets = new List<(string, string, Element, object)>();
         private List<(ListView List, object Item, int Group, int Index)> _items = new List<(ListView, object, int, int)>();
         private ScannerView _scannerView;
+        // The scanner device of ScannerViewRenderer: it reads from a new scanner view on, pauses
+        // after each code and follows the scanner button and cleanup messages.
+        private ScannerView _scanningView;
+        private bool _scanning;
+
+        public DesktopConsole()
+        {
+            MessagingCenter.Subscribe<Interfaces.IBarcodeScannerHandler, bool>(this, "ScannerButtonTappedCustomRenderer", (sender, isOn) => _scanning = isOn);
+            MessagingCenter.Subscribe<object>(this, "ScannerCleanup", sender => _scanning = false);
+        }
 
         public void ReadCommands(TextReader input)
         {
@@ -101,8 +111,13 @@ namespace OrderCentral.Xamarin.Desktop
                     case "scan":
                         if (_scannerView == null)
                             Console.WriteLine("No scanner on this page.");
+                        else if (!_scanning)
+                            Console.WriteLine("The scanner is paused.");
                         else
-                            _scannerView.BarcodeRecognized(rest);
+                        {
+                            _scanning = false;
+                            MessagingCenter.Send<object, string>(_scannerView, "BarcodeRecoginized", rest);
+                        }
                         break;
                     case "back":
                         DesktopHost.OnBackPressed();
@@ -248,11 +263,17 @@ namespace OrderCentral.Xamarin.Desktop
         private static bool Matches(string targetName, string name) =>
             targetName != null && targetName.StartsWith(name, StringComparison.OrdinalIgnoreCase);
 
-        /// <summary>The page the user sees: the menu when it is open, else the detail's current page.</summary>
+        /// <summary>The page the user sees: an open modal page, else the menu when it is open, else the detail's current page.</summary>
         private static List<Page> ShownPages()
         {
+            var pages = Chain(Root);
+            var modal = pages.SelectMany(shown => shown.Navigation.ModalStack).LastOrDefault();
+            return modal == null ? pages : Chain(modal);
+        }
+
+        private static List<Page> Chain(Page page)
+        {
             var pages = new List<Page>();
-            Page page = Root;
             while (page != null)
             {
                 pages.Add(page);
@@ -323,7 +344,9 @@ namespace OrderCentral.Xamarin.Desktop
             {
                 case ScannerView scanner:
                     _scannerView = scanner;
-                    text.AppendLine(indent + "scanner (scan CODE)");
+                    if (_scanningView != scanner)
+                        (_scanningView, _scanning) = (scanner, true);
+                    text.AppendLine(indent + (_scanning ? "scanner (scan CODE)" : "scanner (paused)"));
                     return;
                 case Label label when !string.IsNullOrWhiteSpace(Printable(label.Text)):
                     text.AppendLine(indent + Printable(label.Text));
@@ -343,7 +366,8 @@ namespace OrderCentral.Xamarin.Desktop
                     Add("switch", toggleName, element, $"switch '{toggleName}': {(toggle.IsToggled ? "on" : "off")}", text, indent);
                     return;
                 case Button button:
-                    Add("button", button.Text, element, $"button [{button.Text}]", text, indent);
+                    var buttonName = string.IsNullOrWhiteSpace(Printable(button.Text)) ? BindingPath(button, Button.CommandProperty) : button.Text;
+                    Add("button", buttonName, element, $"button [{buttonName}]", text, indent);
                     return;
                 case ListView list:
                     DescribeList(list, text, indent);

@@ -107,8 +107,7 @@ namespace OrderCentral.Xamarin.Desktop
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             Http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() =>
-            throw new NotSupportedException("No isolated storage on the desktop start.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new DesktopStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
 
@@ -135,6 +134,27 @@ namespace OrderCentral.Xamarin.Desktop
 
             protected override void DisableTimer() => _timer?.Dispose();
         }
+    }
+
+    /// <summary>The app's store (the image cache of UriImageSource): a folder in the personal folder.</summary>
+    public class DesktopStorage : IIsolatedStorageFile
+    {
+        private static readonly string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".store");
+
+        private static string Full(string path) => Path.Combine(Root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     public class DesktopDeviceInfo : DeviceInfo

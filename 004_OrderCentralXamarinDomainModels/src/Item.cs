@@ -35,6 +35,7 @@ namespace OrderCentral.Xamarin.Domain.Models
 
         [Indexed]
         public string Description { get; set; }
+        [Column("CityGrossItemId")]
         public string JalteLixItemId { get; set; }
         public double Size { get; set; }
 

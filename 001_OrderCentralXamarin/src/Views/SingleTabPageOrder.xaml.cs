@@ -1,5 +1,6 @@
 /*
- * The tab of ongoing orders: tells its view model when it appears or disappears.
+ * The tab of ongoing orders: tells its view model when it appears or disappears, and on each
+ * appearance gives it the tab type of active orders (2), from which the order list is built.
  */
 using OrderCentral.Xamarin.ViewModels.Base;
 using Xamarin.Forms;
@@ -19,6 +20,7 @@ namespace OrderCentral.Xamarin.Views
         {
             base.OnAppearing();
             (BindingContext as ViewModelBase)?.OnPageAppearing();
+            MessagingCenter.Send<object, int>(this, "SetGenericTabPageVMType", 2);
         }
 
         protected override void OnDisappearing()
