@@ -28,10 +28,20 @@ namespace OrderCentral.Xamarin.Desktop
         // after each code and follows the scanner button and cleanup messages.
         private ScannerView _scanningView;
         private bool _scanning;
+        private string _aimedCode;
 
         public DesktopConsole()
         {
-            MessagingCenter.Subscribe<Interfaces.IBarcodeScannerHandler, bool>(this, "ScannerButtonTappedCustomRenderer", (sender, isOn) => _scanning = isOn);
+            MessagingCenter.Subscribe<Interfaces.IBarcodeScannerHandler, bool>(this, "ScannerButtonTappedCustomRenderer", (sender, isOn) =>
+            {
+                _scanning = isOn;
+                if (isOn && _aimedCode != null)
+                {
+                    var code = _aimedCode;
+                    _aimedCode = null;
+                    MainLoop.Post(() => Scan(code));
+                }
+            });
             MessagingCenter.Subscribe<object>(this, "ScannerCleanup", sender => _scanning = false);
         }
 
@@ -111,12 +121,13 @@ namespace OrderCentral.Xamarin.Desktop
                     case "scan":
                         if (_scannerView == null)
                             Console.WriteLine("No scanner on this page.");
-                        else if (!_scanning)
-                            Console.WriteLine("The scanner is paused.");
+                        else if (_scanning)
+                            Scan(rest);
                         else
                         {
-                            _scanning = false;
-                            MessagingCenter.Send<object, string>(_scannerView, "BarcodeRecoginized", rest);
+                            // The scanner is paused: the user presses the scan button and then aims.
+                            _aimedCode = rest;
+                            Tap(_targets.First(target => target.Element.Parent?.Parent is CustomViews.IconizedButtonView).Name);
                         }
                         break;
                     case "back":
@@ -164,6 +175,12 @@ namespace OrderCentral.Xamarin.Desktop
                 .ToList();
         }
 
+        private void Scan(string code)
+        {
+            _scanning = false;
+            MessagingCenter.Send<object, string>(_scannerView, "BarcodeRecoginized", code);
+        }
+
         private void Tap(string name)
         {
             if (Matches("Send", name) && DesktopHost.SendButtonShown)
@@ -172,6 +189,14 @@ namespace OrderCentral.Xamarin.Desktop
                 return;
             }
             var target = Find(name, "button", "toolbar", "tap", "tab");
+            for (var element = target.Element; element != null; element = element.Parent)
+            {
+                if (element is VisualElement visual && !visual.IsEnabled)
+                {
+                    Console.WriteLine($"'{name}' is disabled.");
+                    return;
+                }
+            }
             switch (target.Element)
             {
                 case Button button:
