@@ -130,6 +130,10 @@ namespace OrderCentral.Xamarin.Desktop
                             Tap(_targets.First(target => target.Element.Parent?.Parent is CustomViews.IconizedButtonView).Name);
                         }
                         break;
+                    case "notify":
+                        // MainActivity.OnNewIntent: a tapped notification passes its type to the app.
+                        ((App)Application.Current).ChangeTab(int.Parse(rest));
+                        break;
                     case "back":
                         DesktopHost.OnBackPressed();
                         break;
@@ -144,7 +148,7 @@ namespace OrderCentral.Xamarin.Desktop
                         DesktopHost.OnResume();
                         break;
                     default:
-                        Console.WriteLine("Commands: menu N, tap NAME, type NAME TEXT, select N, delete N, toggle NAME, scan CODE, back, answer TEXT, pause, resume, quit");
+                        Console.WriteLine("Commands: menu N, tap NAME, type NAME TEXT, select N, delete N, toggle NAME, scan CODE, notify TYPE, back, answer TEXT, pause, resume, quit");
                         break;
                 }
             }
@@ -373,7 +377,7 @@ namespace OrderCentral.Xamarin.Desktop
                         (_scanningView, _scanning) = (scanner, true);
                     text.AppendLine(indent + (_scanning ? "scanner (scan CODE)" : "scanner (paused)"));
                     return;
-                case Label label when !string.IsNullOrWhiteSpace(Printable(label.Text)):
+                case Label label when !string.IsNullOrWhiteSpace(Printable(label.Text)) && label.GestureRecognizers.Count == 0:
                     text.AppendLine(indent + Printable(label.Text));
                     break;
                 case SearchBar searchBar:

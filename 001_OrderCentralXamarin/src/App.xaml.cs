@@ -1,7 +1,9 @@
 /*
  * Builds the application: it loads the shared resources, passes the logger resolved through
  * ViewModelLocator to LogManager and shows the root page. On start it begins App Center crash and
- * usage reporting, and ChangeTab turns a notification type into navigation.
+ * usage reporting, and ChangeTab turns a notification type into navigation. With messages enabled
+ * it creates the message handler, and a pull request (the handler's timer, a page's refresh or a
+ * received notification) fetches messages and deliveries from the server and refreshes the pages.
  */
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
@@ -9,6 +11,8 @@ using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using OrderCentral.Xamarin.Common.Diagnostics;
+using OrderCentral.Xamarin.Constants;
+using OrderCentral.Xamarin.Interfaces;
 using OrderCentral.Xamarin.Services.NavigationService;
 using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.ViewModels;
@@ -38,6 +42,33 @@ namespace OrderCentral.Xamarin
             InitializeComponent();
             ConfigureApplication();
             MainPage = new Views.RootPage();
+            StartMessagePulling();
+        }
+
+        IMessageHandler _messageHandler;
+
+        void StartMessagePulling()
+        {
+            var settings = ViewModelLocator.Resolve<ISettingsService>();
+            if (!settings.MessagesEnabled)
+            {
+                return;
+            }
+
+            _messageHandler = ViewModelLocator.Resolve<IMessageHandler>();
+            MessagingCenter.Subscribe<object>(this, MessageKeys.PullMessages, sender => Device.BeginInvokeOnMainThread(() => PullMessages(settings)));
+            MessagingCenter.Subscribe<object>(this, MessageKeys.NotificationReceived, sender => Device.BeginInvokeOnMainThread(() => PullMessages(settings)));
+        }
+
+        async void PullMessages(ISettingsService settings)
+        {
+            MessagingCenter.Send<object>(this, MessageKeys.PullMessagesStarted);
+            MessagingCenter.Send<object, bool>(this, MessageKeys.UpdateMessageViewEvent, true);
+            await ViewModelLocator.Resolve<IMessageService>().GetMessagesFromServerAsync(settings.SharedKey, settings.CustomerId, settings.StoreId);
+            MessagingCenter.Send<object, bool>(this, MessageKeys.UpdateMessageViewEvent, false);
+            MessagingCenter.Send<object>(this, MessageKeys.UpdateMessageView);
+            MessagingCenter.Send<object>(this, MessageKeys.UpdateDeliveryView);
+            MessagingCenter.Send<object>(this, MessageKeys.MessagesPulled);
         }
 
         void ConfigureApplication()
