@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using NUnit.Framework;
+
+namespace OrderCentral.Tests
+{
+    /// <summary>
+    /// The jobs as a user runs them: the desktop start of the app, typed commands, against the
+    /// in-process stub server; one app run with a fresh personal folder, the tests in order.
+    /// </summary>
+    [TestFixture, NonParallelizable]
+    public class DesktopJobTests
+    {
+        private Process app;
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        [OneTimeSetUp]
+        public void Start()
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "OrderCentral.Xamarin.Desktop.dll"))
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+            };
+            start.Environment["HOME"] = Path.Combine(StubServerHost.Folder, "home");
+            start.Environment.Remove("ORDERCENTRAL_SETTINGS_FILE");
+            app = Process.Start(start);
+            app.OutputDataReceived += (sender, e) => { if (e.Data != null) lines.Add(e.Data); };
+            app.ErrorDataReceived += (sender, e) => { };
+            app.BeginOutputReadLine();
+            app.BeginErrorReadLine();
+            Page();
+        }
+
+        [OneTimeTearDown]
+        public void Stop()
+        {
+            app.StandardInput.WriteLine("quit");
+            if (!app.WaitForExit(20000))
+                app.Kill();
+        }
+
+        /// <summary>The next shown page, up to its menu line.</summary>
+        private string Page()
+        {
+            var text = new StringBuilder();
+            string line;
+            do
+            {
+                Assert.That(lines.TryTake(out line, TimeSpan.FromSeconds(60)), Is.True, "no page shown after: " + text);
+                text.AppendLine(line);
+            } while (!line.StartsWith("  menu:"));
+            return text.ToString();
+        }
+
+        private string Run(params string[] commands)
+        {
+            var shown = "";
+            foreach (var command in commands)
+            {
+                app.StandardInput.WriteLine(command);
+                shown = Page();
+            }
+            return shown;
+        }
+
+        [Test, Order(1)]
+        public void LogInRunsTheUpdateAndOpensTheMenu()
+        {
+            Run("toggle Advanced", "answer 1155", "type Server " + StubServerHost.Address, "type Customer C100", "type Password wrong-key");
+            Assert.That(Run("tap Log"), Does.Contain("Login failed"));
+            Run("answer OK", "type Password store-key-100");
+
+            var shown = Run("tap Log");
+
+            Assert.That(shown, Does.Contain("Number of items: 12"));
+            Assert.That(shown, Does.Contain("menu: 1 Orders | 2 Inventory | 3 Labels | 4 Deliveries | 5 Messages | 6 Settings | 7 Update"));
+        }
+
+        [Test, Order(2)]
+        public void AnOrderOfAScannedAndASearchedItemIsSentAndListedAsSent()
+        {
+            Run("answer OK", "menu 1", "tap Create", "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand", "tap Save", "back",
+                "tap SearchItem", "type SearchView Yog", "select 1", "tap Save");
+
+            var confirmation = Run("tap SendItem", "answer Yes");
+
+            Assert.That(confirmation, Does.Contain("Sending succeeded").And.Contain("Milk 3% 1 l | 7310865004703 | 2").And.Contain("Yoghurt natural 1 l | 7310865005168 | 1"));
+            Assert.That(Run("tap OK", "tap Sent"), Does.Contain("1. ").And.Contain("| Rows | 2"));
+        }
+
+        [Test, Order(3)]
+        public void AnInventoryIsCountedSentAndListedAsSent()
+        {
+            Run("menu 2", "tap Create", "type Inventory Shelf A", "type Counted Anna", "tap Create", "tap Scan", "scan 7311070347305",
+                "type QuantityEntry 4", "back", "answer Yes", "tap SendItem");
+
+            var confirmation = Run("answer Yes");
+
+            Assert.That(confirmation, Does.Contain("Inventory: Shelf A").And.Contain("Rye bread 750 g | 7311070347305 | 4"));
+            Assert.That(Run("tap OK", "tap Sent"), Does.Contain("1. Shelf A | Rows | 1"));
+        }
+
+        [Test, Order(4)]
+        public void ALabelOrderIsSent()
+        {
+            Run("menu 3", "tap Create", "tap Scan", "scan 7310865004703", "back", "answer Yes", "tap SendItem");
+
+            Assert.That(Run("answer Yes"), Does.Contain("Sending succeeded").And.Contain("Rows: 1"));
+        }
+
+        [Test, Order(5)]
+        public void DeliveriesAndMessagesAreFetchedOpenedAndClosed()
+        {
+            Assert.That(Run("tap OK", "menu 4", "select 1"), Does.Contain("T-5001").And.Contain("Freight class: Chilled"));
+            Assert.That(Run("tap CloseButton"), Does.Not.Contain("Freight class"));
+
+            var messages = Run("notify 1");
+
+            Assert.That(messages, Does.Contain("New opening hours").And.Contain("Sale stop: Lemons 500 g"));
+            Assert.That(Run("select 1"), Does.Contain("From January the store opens at 7.").And.Contain("button [CloseButton]"));
+            Assert.That(Run("tap CloseButton"), Does.Not.Contain("button [CloseButton]"));
+        }
+    }
+}
