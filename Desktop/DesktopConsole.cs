@@ -246,6 +246,8 @@ namespace OrderCentral.Xamarin.Desktop
                     entry.Text = text;
                     entry.SendCompleted();
                     entry.Unfocus();
+                    if (entry is CustomViews.NumericEntry)
+                        MessagingCenter.Send<object>(entry, "NumericEntryLostFocus"); // as NumericEntryCustomRenderer
                     break;
                 case DatePicker datePicker:
                     datePicker.Date = DateTime.Parse(text);

@@ -8,7 +8,7 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
 {
     /// <summary>
     /// Centred decimal number entry that selects all of its text on focus or on a
-    /// "NumericEntrySelectAll" message.
+    /// "NumericEntrySelectAll" message, and sends "NumericEntryLostFocus" when it loses the focus.
     /// </summary>
     class NumericEntryCustomRenderer : EntryRenderer
     {
@@ -57,6 +57,11 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
             if(view == null)
             {
                 return;
+            }
+
+            if (!e.HasFocus)
+            {
+                MessagingCenter.Send<object>(this, "NumericEntryLostFocus");
             }
         }
     }
