@@ -1,13 +1,15 @@
 /*
  * Desktop versions of the Android head's platform services whose Droid files need Android: the
  * device info, the locale, the app version (no app store here), the toolbar send button that
- * MainActivity adds for the scanner page, and push notifications (not available: never granted).
+ * MainActivity adds for the scanner page, and push notifications (no notification hub here: the
+ * registration is only written to the log).
  */
 using System;
 using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using OrderCentral.Xamarin.Common.Diagnostics;
 using OrderCentral.Xamarin.Interfaces;
 using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.Services.PushNotificationService;
@@ -60,9 +62,12 @@ namespace OrderCentral.Xamarin.Desktop
 
     public class PushNotificationService : IPushNotificationService
     {
-        public bool GrantedNotificationPermission() => false;
+        public bool GrantedNotificationPermission() => true;
 
-        public Task RegisterInAzureServerAsync(string tag, string azureHubName, string azureListenConnectionString) =>
-            Task.CompletedTask;
+        public Task RegisterInAzureServerAsync(string tag, string azureHubName, string azureListenConnectionString)
+        {
+            LogManager.ForContext<PushNotificationService>().LogInformation($"Registered for notifications of hub '{azureHubName}' under tag '{tag}'");
+            return Task.CompletedTask;
+        }
     }
 }

@@ -76,7 +76,7 @@ namespace OrderCentral.Tests
             var shown = Run("tap Log");
 
             Assert.That(shown, Does.Contain("Number of items: 12"));
-            Assert.That(shown, Does.Contain("menu: 1 Orders | 2 Inventory | 3 Labels | 4 Deliveries | 5 Messages | 6 Settings | 7 Update"));
+            Assert.That(shown, Does.Contain("menu: 1 Orders | 2 Inventory | 3 Labels | 4 Deliveries").And.Contain("| 6 Settings | 7 Update"));
         }
 
         [Test, Order(2)]
@@ -114,14 +114,15 @@ namespace OrderCentral.Tests
         [Test, Order(5)]
         public void DeliveriesAndMessagesAreFetchedOpenedAndClosed()
         {
-            Assert.That(Run("tap OK", "menu 4", "select 1"), Does.Contain("T-5001").And.Contain("Freight class: Chilled"));
+            Assert.That(Run("tap OK", "menu 4"), Does.Contain("4 Deliveries (1) |"));
+            Assert.That(Run("select 1"), Does.Contain("T-5001").And.Contain("Freight class: Chilled").And.Contain("4 Deliveries |"));
             Assert.That(Run("tap CloseButton"), Does.Not.Contain("Freight class"));
 
             var messages = Run("notify 1");
 
-            Assert.That(messages, Does.Contain("New opening hours").And.Contain("Sale stop: Lemons 500 g"));
+            Assert.That(messages, Does.Contain("New opening hours").And.Contain("Sale stop: Lemons 500 g").And.Contain("5 Messages (2) |"));
             Assert.That(Run("select 1"), Does.Contain("From January the store opens at 7.").And.Contain("button [CloseButton]"));
-            Assert.That(Run("tap CloseButton"), Does.Not.Contain("button [CloseButton]"));
+            Assert.That(Run("tap CloseButton"), Does.Not.Contain("button [CloseButton]").And.Contain("5 Messages (1) |"));
         }
     }
 }
