@@ -92,6 +92,17 @@ namespace OrderCentral.Tests
         }
 
         [Test, Order(3)]
+        public void ATemplateIsMadeFromASentOrderEditedUsedAndDeleted()
+        {
+            Run("select 1", "tap FavoriteClicked", "answer Weekly", "answer OK", "tap OK");
+            Assert.That(Run("tap Favourites"), Does.Contain("1. Weekly | Rows | 2"));
+            Assert.That(Run("select 1", "delete 1", "answer Yes"), Does.Contain("1. Milk 3% 1 l | 2").And.Not.Contain("Yoghurt"));
+            Assert.That(Run("tap Create"), Does.Contain("1. Milk 3% 1 l | 7310865004703 | 2"));
+
+            Assert.That(Run("back", "back", "delete 1", "answer Yes"), Does.Not.Contain("Weekly"));
+        }
+
+        [Test, Order(4)]
         public void AnInventoryIsCountedSentAndListedAsSent()
         {
             Run("menu 2", "tap Create", "type Inventory Shelf A", "type Counted Anna", "tap Create", "tap Scan", "scan 7311070347305",
@@ -103,7 +114,7 @@ namespace OrderCentral.Tests
             Assert.That(Run("tap OK", "tap Sent"), Does.Contain("1. Shelf A | Rows | 1"));
         }
 
-        [Test, Order(4)]
+        [Test, Order(5)]
         public void ALabelOrderIsSent()
         {
             Run("menu 3", "tap Create", "tap Scan", "scan 7310865004703", "back", "answer Yes", "tap SendItem");
@@ -111,7 +122,7 @@ namespace OrderCentral.Tests
             Assert.That(Run("answer Yes"), Does.Contain("Sending succeeded").And.Contain("Rows: 1"));
         }
 
-        [Test, Order(5)]
+        [Test, Order(6)]
         public void DeliveriesAndMessagesAreFetchedOpenedAndClosed()
         {
             Assert.That(Run("tap OK", "menu 4"), Does.Contain("4 Deliveries (1) |"));
