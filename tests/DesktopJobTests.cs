@@ -82,8 +82,9 @@ namespace OrderCentral.Tests
         [Test, Order(2)]
         public void AnOrderOfAScannedAndASearchedItemIsSentAndListedAsSent()
         {
-            Run("answer OK", "menu 1", "tap Create", "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand", "tap Save", "back",
-                "tap SearchItem", "type SearchView Yog", "select 1", "tap Save");
+            Assert.That(Run("answer OK", "menu 1", "tap Create", "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand", "tap Save"),
+                Does.Contain("1. Milk 3% 1 l | 7310865004703 | 2"));
+            Run("back", "tap SearchItem", "type SearchView Yog", "select 1", "tap Save");
 
             var confirmation = Run("tap SendItem", "answer Yes");
 

@@ -19,6 +19,7 @@ namespace OrderCentral.Xamarin.Views
         public BarcodeScannerPage()
         {
             InitializeComponent();
+            ScannedItemsList.ItemTemplate = CreateScannedItemTemplate();
         }
 
         protected override void OnAppearing()
