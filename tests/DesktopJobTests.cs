@@ -16,6 +16,7 @@ namespace OrderCentral.Tests
     {
         private Process app;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        private readonly StringBuilder log = new StringBuilder();
 
         [OneTimeSetUp]
         public void Start()
@@ -28,7 +29,7 @@ namespace OrderCentral.Tests
             start.Environment.Remove("ORDERCENTRAL_SETTINGS_FILE");
             app = Process.Start(start);
             app.OutputDataReceived += (sender, e) => { if (e.Data != null) lines.Add(e.Data); };
-            app.ErrorDataReceived += (sender, e) => { };
+            app.ErrorDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
             app.BeginOutputReadLine();
             app.BeginErrorReadLine();
             Page();
@@ -77,6 +78,12 @@ namespace OrderCentral.Tests
 
             Assert.That(shown, Does.Contain("Number of items: 12"));
             Assert.That(shown, Does.Contain("menu: 1 Orders | 2 Inventory | 3 Labels | 4 Deliveries").And.Contain("| 6 Settings | 7 Update"));
+            // Once the deliveries have loaded the client settings, which name a notification hub, a
+            // new login registers for notifications before its update.
+            Run("answer OK", "menu 4", "menu 6", "tap Log");
+            Assert.That(Run("answer Yes"), Does.Contain("Number of items: 12"));
+            lock (log)
+                Assert.That(log.ToString(), Does.Contain("Registered for notifications of hub 'orders-push-nh' under tag 'C100'"));
         }
 
         [Test, Order(2)]
