@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using OrderCentral.CustomViews;
 using OrderCentral.Xamarin.Views;
 using Xamarin.Forms;
@@ -29,6 +30,8 @@ namespace OrderCentral.Xamarin.Desktop
         private ScannerView _scanningView;
         private bool _scanning;
         private string _aimedCode;
+        // The bytes each image address gave when it was first shown; null when loading failed.
+        private readonly Dictionary<Uri, long?> _loadedImages = new Dictionary<Uri, long?>();
 
         public DesktopConsole()
         {
@@ -403,6 +406,9 @@ namespace OrderCentral.Xamarin.Desktop
                 case ListView list:
                     DescribeList(list, text, indent);
                     return;
+                case Image image when image.Source != null && !image.Source.IsEmpty:
+                    text.AppendLine(indent + "image: " + ImageText(image));
+                    return;
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     var caption = name ?? string.Join(" ", Labels(view));
                     if (caption.Length == 0)
@@ -414,6 +420,29 @@ namespace OrderCentral.Xamarin.Desktop
             {
                 Describe(child, root, text, indent);
             }
+        }
+
+        /// <summary>An image's source; an address is loaded once, as a renderer does, through the source's own stream.</summary>
+        private string ImageText(Image image)
+        {
+            if (!(image.Source is UriImageSource uri))
+                return image.Source is FileImageSource file ? file.File : image.Source.ToString();
+            if (!_loadedImages.TryGetValue(uri.Uri, out var bytes))
+            {
+                _loadedImages[uri.Uri] = bytes = Task.Run(async () =>
+                {
+                    using (var stream = await uri.GetStreamAsync())
+                    {
+                        if (stream == null)
+                            return (long?)null;
+                        var copy = new MemoryStream();
+                        await stream.CopyToAsync(copy);
+                        return copy.Length;
+                    }
+                }).Result;
+            }
+            var placeholder = ((image as FFImageLoading.Forms.CachedImage)?.ErrorPlaceholder as FileImageSource)?.File;
+            return bytes == null ? $"{uri.Uri} (failed{(placeholder == null ? "" : ", shows " + placeholder)})" : $"{uri.Uri} ({bytes} bytes)";
         }
 
         private void Add(string kind, string name, Element element, string line, StringBuilder text, string indent)

@@ -89,8 +89,9 @@ namespace OrderCentral.Tests
         [Test, Order(2)]
         public void AnOrderOfAScannedAndASearchedItemIsSentAndListedAsSent()
         {
-            Assert.That(Run("answer OK", "menu 1", "tap Create", "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand", "tap Save"),
-                Does.Contain("1. Milk 3% 1 l | 7310865004703 | 2"));
+            Assert.That(Run("answer OK", "menu 1", "tap Create", "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand"),
+                Does.Contain("image: " + StubServerHost.Address + "/ordercentral/Services/OrdercentralService.svc/rest/images/1001 (70 bytes)"));
+            Assert.That(Run("tap Save"), Does.Contain("1. Milk 3% 1 l | 7310865004703 | 2"));
             Run("back", "tap SearchItem", "type SearchView Yog", "select 1", "tap Save");
 
             var confirmation = Run("tap SendItem", "answer Yes");

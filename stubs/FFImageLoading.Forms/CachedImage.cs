@@ -41,7 +41,7 @@ namespace FFImageLoading.Forms
         {
             var missing = Source == null || (Source is FileImageSource file && Path.IsPathRooted(file.File) && !File.Exists(file.File));
             if (missing && ErrorPlaceholder != null && Source != ErrorPlaceholder)
-                Source = ErrorPlaceholder;
+                SetValueFromRenderer(SourceProperty, ErrorPlaceholder); // keeps the Source binding
         }
     }
 

@@ -104,6 +104,18 @@ namespace OrderCentral.StubServer
             Post<RegisterInventoryRequest>(app, "RegisterInventory", r => Store(r, c => RegisterInventory(r.Inventory)));
             Post<RegisterLabelRequest>(app, "RegisterLabel", r => Store(r, c => RegisterLabel(r.LabelOrder)));
             Post<StoreClientLogRequest>(app, "StoreClientLog", r => Store(r, c => StoreClientLog(r)));
+            app.MapGet(Rest + "images/{itemId}", async http =>
+            {
+                ItemImageDto image;
+                lock (data) image = data.Images.FirstOrDefault(i => i.Id == (string)http.Request.RouteValues["itemId"] && !i.Deleted);
+                if (image == null)
+                {
+                    http.Response.StatusCode = StatusCodes.Status404NotFound;
+                    return;
+                }
+                http.Response.ContentType = "image/png";
+                await http.Response.Body.WriteAsync(Convert.FromBase64String(image.Base64Data));
+            });
             app.MapPost("/api/Messages/authenticate", async http =>
             {
                 var request = await Read<GetTokenForMessagesApiRequest>(http);
