@@ -1,8 +1,9 @@
 /*
  * Stand-in for the central ordering server (its WCF REST end points) and its messages API, which
  * cannot be had here. Its data is read from one JSON file (data.json, or another given path);
- * what the app sends (orders, inventories, labels, templates, client logs) is kept in memory, and
- * client logs are also written to files in the log folder.
+ * what the app sends (orders, inventories, labels, templates) and the last id handed out are kept
+ * in state.json in the log folder, read at the start and written after each change, so a restarted
+ * server goes on where it stopped; client logs are written to files in the same folder.
  * Start: dotnet run --project stubs/Server -- [port] [data file]; or ORDERCENTRAL_STUB_PORT and
  * ORDERCENTRAL_STUB_DATA. Logs go to ORDERCENTRAL_STUB_LOGS, else a folder in the temp folder.
  */
@@ -41,22 +42,31 @@ namespace OrderCentral.StubServer
         public List<MessageDto> Messages { get; set; } = new List<MessageDto>();
     }
 
+    /// <summary>What the server was sent and the last id it handed out, kept in state.json.</summary>
+    public class SavedState
+    {
+        public List<RegisterOrderResponse> Orders { get; set; } = new List<RegisterOrderResponse>();
+        public List<RegisterInventoryResponse> Inventories { get; set; } = new List<RegisterInventoryResponse>();
+        public List<RegisterLabelResponse> Labels { get; set; } = new List<RegisterLabelResponse>();
+        public List<OrderTemplateDto> Templates { get; set; } = new List<OrderTemplateDto>();
+        public int LastId { get; set; }
+    }
+
     public class StubServer
     {
         private const string Rest = "/ordercentral/Services/OrdercentralService.svc/rest/";
         private readonly StubData data;
         private readonly string logFolder;
-        private readonly List<RegisterOrderResponse> orders = new List<RegisterOrderResponse>();
-        private readonly List<RegisterInventoryResponse> inventories = new List<RegisterInventoryResponse>();
-        private readonly List<RegisterLabelResponse> labels = new List<RegisterLabelResponse>();
-        private readonly List<OrderTemplateDto> templates = new List<OrderTemplateDto>();
+        private readonly string statePath;
+        private readonly SavedState state;
         private readonly HashSet<string> tokens = new HashSet<string>();
-        private int lastId;
 
         public StubServer(string dataPath, string logFolder)
         {
             data = JsonConvert.DeserializeObject<StubData>(File.ReadAllText(dataPath));
             this.logFolder = logFolder;
+            statePath = Path.Combine(logFolder, "state.json");
+            state = File.Exists(statePath) ? JsonConvert.DeserializeObject<SavedState>(File.ReadAllText(statePath)) : new SavedState();
         }
 
         public static void Main(string[] args)
@@ -92,17 +102,17 @@ namespace OrderCentral.StubServer
                     s.Value == "{self}" ? $"{http.Request.Scheme}://{http.Request.Host}" : s.Value)).ToList()
             }));
             Post<GetOrderHistoryRequest>(app, "GetOrderHistory", r => Store(r, c => new GetOrderHistoryResponse
-                { Orders = orders.Where(o => o.ClosedOnUtc >= DateTime.UtcNow.AddDays(-r.ClosedAfterDays)).ToList() }));
+                { Orders = state.Orders.Where(o => o.ClosedOnUtc >= DateTime.UtcNow.AddDays(-r.ClosedAfterDays)).ToList() }));
             Post<GetInventoryHistoryRequest>(app, "GetInventoryHistory", r => Store(r, c => new GetInventoryHistoryResponse
-                { Inventories = inventories.Where(i => i.Registered >= DateTime.UtcNow.AddDays(-r.ClosedAfterDays)).ToList() }));
+                { Inventories = state.Inventories.Where(i => i.Registered >= DateTime.UtcNow.AddDays(-r.ClosedAfterDays)).ToList() }));
             Post<GetOrderTemplatesRequest>(app, "GetOrderTemplates", r => Store(r, c => new GetOrderTemplatesResponse
-                { Templates = templates.Where(t => t.StoreId == c.StoreId && t.UpdatedOnUtc > r.LastUpdated).ToList() }));
-            Post<CrudOrderTemplatesRequest>(app, "CreateOrderTemplates", r => Store(r, c => SaveTemplates(c, r.Templates, false)));
-            Post<CrudOrderTemplatesRequest>(app, "UpdateOrderTemplates", r => Store(r, c => SaveTemplates(c, r.Templates, false)));
-            Post<CrudOrderTemplatesRequest>(app, "DeleteOrderTemplates", r => Store(r, c => SaveTemplates(c, r.Templates, true)));
-            Post<RegisterOrderRequest>(app, "RegisterOrder", r => Store(r, c => RegisterOrder(r.Order)));
-            Post<RegisterInventoryRequest>(app, "RegisterInventory", r => Store(r, c => RegisterInventory(r.Inventory)));
-            Post<RegisterLabelRequest>(app, "RegisterLabel", r => Store(r, c => RegisterLabel(r.LabelOrder)));
+                { Templates = state.Templates.Where(t => t.StoreId == c.StoreId && t.UpdatedOnUtc > r.LastUpdated).ToList() }));
+            Post<CrudOrderTemplatesRequest>(app, "CreateOrderTemplates", r => Store(r, c => Saved(SaveTemplates(c, r.Templates, false))));
+            Post<CrudOrderTemplatesRequest>(app, "UpdateOrderTemplates", r => Store(r, c => Saved(SaveTemplates(c, r.Templates, false))));
+            Post<CrudOrderTemplatesRequest>(app, "DeleteOrderTemplates", r => Store(r, c => Saved(SaveTemplates(c, r.Templates, true))));
+            Post<RegisterOrderRequest>(app, "RegisterOrder", r => Store(r, c => Saved(RegisterOrder(r.Order))));
+            Post<RegisterInventoryRequest>(app, "RegisterInventory", r => Store(r, c => Saved(RegisterInventory(r.Inventory))));
+            Post<RegisterLabelRequest>(app, "RegisterLabel", r => Store(r, c => Saved(RegisterLabel(r.LabelOrder))));
             Post<StoreClientLogRequest>(app, "StoreClientLog", r => Store(r, c => StoreClientLog(r)));
             app.MapGet(Rest + "images/{itemId}", async http =>
             {
@@ -177,6 +187,14 @@ namespace OrderCentral.StubServer
             return http.Response.WriteAsync(JsonConvert.SerializeObject(body));
         }
 
+        /// <summary>Writes the state after a change and hands on the response.</summary>
+        private object Saved(object response)
+        {
+            Directory.CreateDirectory(logFolder);
+            File.WriteAllText(statePath, JsonConvert.SerializeObject(state));
+            return response;
+        }
+
         private static T Refuse<T>(string message) where T : Response, new() =>
             new T { ResponseStatus = ResponseStatus.Error, StatusMessage = message };
 
@@ -222,11 +240,11 @@ namespace OrderCentral.StubServer
             var errors = lines.Count(l => l.Status == "E");
             var response = new RegisterOrderResponse
             {
-                OrderId = (++lastId).ToString(), Lines = lines, Delivery = order.Delivery, TemplateName = order.TemplateName,
+                OrderId = (++state.LastId).ToString(), Lines = lines, Delivery = order.Delivery, TemplateName = order.TemplateName,
                 ClosedOnUtc = DateTime.UtcNow, Status = errors == 0 ? "S" : "W",
                 ResponseSummary = $"{lines.Count - errors} of {lines.Count} rows accepted"
             };
-            orders.Add(response);
+            state.Orders.Add(response);
             return response;
         }
 
@@ -241,10 +259,10 @@ namespace OrderCentral.StubServer
             }
             var response = new RegisterInventoryResponse
             {
-                OrderId = (++lastId).ToString(), Name = inventory.Name, Registered = DateTime.UtcNow, Lines = lines,
+                OrderId = (++state.LastId).ToString(), Name = inventory.Name, Registered = DateTime.UtcNow, Lines = lines,
                 ResponseSummary = $"{lines.Count(l => l.Status == "S")} of {lines.Count} rows accepted"
             };
-            inventories.Add(response);
+            state.Inventories.Add(response);
             return response;
         }
 
@@ -258,10 +276,10 @@ namespace OrderCentral.StubServer
                 }).ToList();
             var response = new RegisterLabelResponse
             {
-                OrderId = (++lastId).ToString(), Lines = lines,
+                OrderId = (++state.LastId).ToString(), Lines = lines,
                 ResponseSummary = $"{lines.Count(l => l.Status == "S")} of {lines.Count} labels accepted"
             };
-            labels.Add(response);
+            state.Labels.Add(response);
             return response;
         }
 
@@ -270,13 +288,13 @@ namespace OrderCentral.StubServer
             var saved = new List<OrderTemplateDto>();
             foreach (var template in sent)
             {
-                var existing = templates.FirstOrDefault(t => t.Id == template.Id && template.Id != 0 && t.StoreId == customer.StoreId);
+                var existing = state.Templates.FirstOrDefault(t => t.Id == template.Id && template.Id != 0 && t.StoreId == customer.StoreId);
                 if (existing == null && template.Id != 0)
                     return Refuse<CrudOrderTemplatesResponse>($"Unknown template {template.Id}");
                 if (existing == null)
                 {
-                    existing = new OrderTemplateDto { Id = ++lastId, StoreId = customer.StoreId, CreatedOnUtc = DateTime.UtcNow };
-                    templates.Add(existing);
+                    existing = new OrderTemplateDto { Id = ++state.LastId, StoreId = customer.StoreId, CreatedOnUtc = DateTime.UtcNow };
+                    state.Templates.Add(existing);
                 }
                 existing.Name = template.Name;
                 existing.Items = template.Items;
