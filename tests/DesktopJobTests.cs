@@ -17,6 +17,7 @@ namespace OrderCentral.Tests
         private Process app;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         private readonly StringBuilder log = new StringBuilder();
+        private static readonly string PickedDay = DateTime.UtcNow.AddDays(5).ToString("yyyy-MM-dd");
 
         [OneTimeSetUp]
         public void Start()
@@ -27,6 +28,8 @@ namespace OrderCentral.Tests
             };
             start.Environment["HOME"] = Path.Combine(StubServerHost.Folder, "home");
             start.Environment.Remove("ORDERCENTRAL_SETTINGS_FILE");
+            // A device west of UTC, where a picked date taken as UTC time would fall on the day before.
+            start.Environment["TZ"] = "America/Sao_Paulo";
             app = Process.Start(start);
             app.OutputDataReceived += (sender, e) => { if (e.Data != null) lines.Add(e.Data); };
             app.ErrorDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
@@ -89,20 +92,25 @@ namespace OrderCentral.Tests
         [Test, Order(2)]
         public void AnOrderOfAScannedAndASearchedItemIsSentAndListedAsSent()
         {
-            Assert.That(Run("answer OK", "menu 1", "tap Create", "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand"),
+            // A picked delivery date is kept as the picked day, also west of UTC.
+            Assert.That(Run("answer OK", "menu 1", "tap Create", "type DeliveryDatePicker " + PickedDay, "tap Scan", "scan 7310865004703", "tap IncreaseQuantityCommand"),
                 Does.Contain("image: " + StubServerHost.Address + "/ordercentral/Services/OrdercentralService.svc/rest/images/1001 (70 bytes)"));
             Assert.That(Run("tap Save"), Does.Contain("1. Milk 3% 1 l | 7310865004703 | 2"));
             Run("back", "tap SearchItem", "type SearchView Yog", "select 1", "tap Save");
 
             var confirmation = Run("tap SendItem", "answer Yes");
 
-            Assert.That(confirmation, Does.Contain("Sending succeeded").And.Contain("Milk 3% 1 l | 7310865004703 | 2").And.Contain("Yoghurt natural 1 l | 7310865005168 | 1"));
+            Assert.That(confirmation, Does.Contain("Sending succeeded").And.Contain("Delivery date: " + PickedDay).And.Contain("Milk 3% 1 l | 7310865004703 | 2").And.Contain("Yoghurt natural 1 l | 7310865005168 | 1"));
             Assert.That(Run("tap OK", "tap Sent"), Does.Contain("1. ").And.Contain("| Rows | 2"));
         }
 
         [Test, Order(3)]
         public void ATemplateIsMadeFromASentOrderEditedUsedAndDeleted()
         {
+            Run("select 1", "tap FavoriteClicked", "answer Weekly", "answer OK", "tap OK");
+            // Deleted with the star, the template no longer names the sent order, which can then
+            // make it again.
+            Assert.That(Run("select 1", "tap FavoriteClicked", "answer Yes", "answer OK", "tap OK"), Does.Not.Contain("Weekly"));
             Run("select 1", "tap FavoriteClicked", "answer Weekly", "answer OK", "tap OK");
             Assert.That(Run("tap Favourites"), Does.Contain("1. Weekly | Rows | 2"));
             Assert.That(Run("select 1", "delete 1", "answer Yes"), Does.Contain("1. Milk 3% 1 l | 2").And.Not.Contain("Yoghurt"));
@@ -115,18 +123,22 @@ namespace OrderCentral.Tests
         public void AnInventoryIsCountedSentAndListedAsSent()
         {
             Run("menu 2", "tap Create", "type Inventory Shelf A", "type Counted Anna", "tap Create", "tap Scan", "scan 7311070347305",
-                "type QuantityEntry 4", "back", "answer Yes", "tap SendItem");
+                "type QuantityEntry 4", "back", "answer Yes");
+            // A row counted again as zero keeps the zero.
+            Assert.That(Run("select 1", "type QuantityEntry 0", "tap Save"), Does.Contain("1. Rye bread 750 g | 7311070347305 | 0"));
 
-            var confirmation = Run("answer Yes");
+            var confirmation = Run("tap SendItem", "answer Yes");
 
-            Assert.That(confirmation, Does.Contain("Inventory: Shelf A").And.Contain("Rye bread 750 g | 7311070347305 | 4"));
+            Assert.That(confirmation, Does.Contain("Inventory: Shelf A").And.Contain("Rye bread 750 g | 7311070347305 | 0"));
             Assert.That(Run("tap OK", "tap Sent"), Does.Contain("1. Shelf A | Rows | 1"));
         }
 
         [Test, Order(5)]
         public void ALabelOrderIsSent()
         {
-            Run("menu 3", "tap Create", "tap Scan", "scan 7310865004703", "back", "answer Yes", "tap SendItem");
+            // A code that is no number, scanned from the search, gives an unknown-item row.
+            Assert.That(Run("menu 3", "tap Create", "tap SearchItem", "tap Scan", "scan 12AB", "back"), Does.Contain("1. Unknown item | 12AB"));
+            Run("delete 1", "tap Scan", "scan 7310865004703", "back", "answer Yes", "tap SendItem");
 
             Assert.That(Run("answer Yes"), Does.Contain("Sending succeeded").And.Contain("Rows: 1"));
         }

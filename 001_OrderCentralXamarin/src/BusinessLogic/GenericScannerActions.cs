@@ -263,7 +263,7 @@ namespace OrderCentral.Xamarin.BusinessLogic
 
         public virtual DateTime GetSelectedDate()
         {
-            return _currentOrder.DeliveryDate.DateTime;
+            return _currentOrder.DeliveryDate.LocalDateTime;
         }
 
         public virtual void Initialize(IBarcodeScanner scannerViewModel)

@@ -33,7 +33,7 @@ namespace OrderCentral.Xamarin.BusinessLogic
         public override void OnBarcodeRecognized(string barcode)
         {
             var item = _itemService.Get(barcode);
-            long.Parse(barcode);
+            long.TryParse(barcode, out _);
             var quantity = 1;
             
             // A barcode with no matching item still yields a row: a NonExistingItem whose Id and

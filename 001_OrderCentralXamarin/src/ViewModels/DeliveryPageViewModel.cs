@@ -195,7 +195,7 @@ namespace OrderCentral.Xamarin.ViewModels
                     StatusText = delivery.StatusText,
                     Deliveries = delivery.Deliveries,
                     MessageStatus = delivery.MessageStatus == Domain.Models.MessageStatus.Unread ? FontAttributes.Bold : FontAttributes.None,
-                    DeliveryDate = GetDeliveryDate(delivery.DeliveryDate.DateTime.ToLocalTime()),
+                    DeliveryDate = GetDeliveryDate(delivery.DeliveryDate.LocalDateTime),
                     DeliveryWindowStart = new DateTime(delivery.DeliveryWindowStart.Ticks).ToString("HH:mm"),
                     DeliveryWindowEnd = new DateTime(delivery.DeliveryWindowEnd.Ticks).ToString("HH:mm"),
                     EstimatedTimeOfArrival = new DateTime(delivery.EstimatedTimeOfArrival.Ticks).ToString("HH:mm"),

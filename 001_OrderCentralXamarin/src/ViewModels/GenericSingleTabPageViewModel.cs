@@ -160,8 +160,8 @@ namespace OrderCentral.Xamarin.ViewModels
         public override void OnPageDisappearing()
         {
             base.OnPageDisappearing();
-            MessagingCenter.Unsubscribe<object>(this, "OrderLabelTitleSet");
-            MessagingCenter.Unsubscribe<object>(this, "SetGenericTabPageVMType");
+            MessagingCenter.Unsubscribe<object, OrderLabelInventoryListTitleContainer>(this, "OrderLabelTitleSet");
+            MessagingCenter.Unsubscribe<object, int>(this, "SetGenericTabPageVMType");
         }
     }
 }

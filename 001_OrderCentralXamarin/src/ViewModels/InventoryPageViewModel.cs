@@ -76,7 +76,8 @@ namespace OrderCentral.Xamarin.ViewModels
 
         /// <summary>
         /// The equality check uses the incoming value before it is converted to local time. With no
-        /// current inventory the set is ignored. Otherwise the local time is stored, written to the
+        /// current inventory the set is ignored. Otherwise the local time (an unspecified value, as a
+        /// date picker gives, is taken as local) is stored, written to the
         /// inventory's DeliveryDate and saved through the inventory service before the change is
         /// raised. This means RefreshUI also writes the inventory back whenever the date it copies
         /// differs from the stored one.
@@ -89,8 +90,8 @@ namespace OrderCentral.Xamarin.ViewModels
                 if (_chosenDate == value || _currentOrder == null)
                     return;
 
-                _chosenDate = value.ToLocalTime();
-                _currentOrder.DeliveryDate = value.ToLocalTime();
+                _chosenDate = new DateTimeOffset(value).LocalDateTime;
+                _currentOrder.DeliveryDate = new DateTimeOffset(value).LocalDateTime;
                 _inventoryService.UpdateInventory(_currentOrder as Inventory);
 
                 RaisePropertyChanged(() => ChosenDate);
@@ -168,7 +169,7 @@ namespace OrderCentral.Xamarin.ViewModels
 
             NumberOfItems = _currentOrder.Rows.Count.ToString();
 
-            ChosenDate = _currentOrder.DeliveryDate.DateTime;
+            ChosenDate = _currentOrder.DeliveryDate.LocalDateTime;
 
             PageTitle = "";
         }

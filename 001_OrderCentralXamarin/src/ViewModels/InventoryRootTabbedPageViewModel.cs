@@ -95,7 +95,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 {
                     string deliveryDateOrName;
                     if(string.IsNullOrEmpty(order.Name))
-                        deliveryDateOrName = order.DeliveryDate.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd",culture);
+                        deliveryDateOrName = order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd",culture);
                     else
                         deliveryDateOrName = order.Name;
                     

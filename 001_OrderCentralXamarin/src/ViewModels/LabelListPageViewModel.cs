@@ -145,7 +145,7 @@ namespace OrderCentral.Xamarin.ViewModels
             {
                 items.Add(new OrderLabelInventoryTitleListItem()
                 {
-                    Title = labeling.DeliveryDate.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd", ci),
+                    Title = labeling.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
                     NumberOfRows = labeling.Rows.Count,
                     Parent = labeling
                 });

@@ -248,7 +248,7 @@ namespace OrderCentral.Xamarin.ViewModels
         /// </summary>
         private void SendingCompletedNoError(string orderId)
         {
-            DeliveryDateText = Resources.Localization.LabelingDateSending + _orderToSend.DeliveryDate.ToLocalTime().Date.ToString("yyyy-MM-dd HH:mm");
+            DeliveryDateText = Resources.Localization.LabelingDateSending + _orderToSend.DeliveryDate.ToLocalTime().ToString("yyyy-MM-dd HH:mm");
             SentRowsText = Resources.Localization.OrderedItems + _orderToSend.Rows.Count;
             HeaderText = Resources.Localization.SendingSucceeded;
             OrderId = Resources.Localization.LabelId + orderId;

@@ -40,7 +40,8 @@ namespace OrderCentral.Xamarin.ViewModels
         {
             base.OnPageAppearing();
             #region Tab related
-            // .Result blocks until CreateLabelOrder finishes, and only then does navigation start.
+            // CreateLabelOrder runs synchronously (its Result is the new order, not a task), then
+            // navigation starts.
             MessagingCenter.Subscribe<Object>(this, "GenericTabbedPageButtonTapped", async (arg) =>
             {
                 await NavigationService.NavigateToAsync<NewLabelPageViewModel>(_labelService.CreateLabelOrder(DateTime.Now).Result, false);
@@ -86,7 +87,7 @@ namespace OrderCentral.Xamarin.ViewModels
                             // "yyyy-MM-dd" in the current culture.
                             items.Add(new OrderLabelInventoryTitleListItem()
                             {
-                                Title = order.DeliveryDate.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd", ci),
+                                Title = order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
                                 NumberOfRows = order.Rows.Count,
                                 Parent = order
                             });
@@ -112,7 +113,7 @@ namespace OrderCentral.Xamarin.ViewModels
                         {
                             items.Add(new OrderLabelInventoryTitleListItem()
                             {
-                                Title = order.DeliveryDate.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd", ci),
+                                Title = order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
                                 NumberOfRows = order.Rows != null ? order.Rows.Count : 0,
                                 Parent = order
                             });

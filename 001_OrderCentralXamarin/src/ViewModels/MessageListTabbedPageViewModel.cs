@@ -74,7 +74,7 @@ namespace OrderCentral.Xamarin.ViewModels
                     Text = item.Text,
                     Status = item.Status == MessageStatus.Unread ? FontAttributes.Bold : FontAttributes.None,
                     SubType = SubTypeFromType(item.Type, item.SubType),
-                    Date = item.AvailableFromUtc.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd", e)
+                    Date = item.AvailableFromUtc.LocalDateTime.Date.ToString("yyyy-MM-dd", e)
                 });
             }
 

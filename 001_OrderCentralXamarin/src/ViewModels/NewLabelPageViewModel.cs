@@ -42,7 +42,8 @@ namespace OrderCentral.Xamarin.ViewModels
         DateTime _chosenDate = DateTime.Now;
         /// <summary>
         /// A value equal to the current one is ignored, and so is any value set before an order is
-        /// loaded. Otherwise the value is stored in local time on both the field and the order's
+        /// loaded. Otherwise the value is stored in local time (an unspecified value, as the picker
+        /// gives, is taken as local) on both the field and the order's
         /// DeliveryDate, and the order is saved at once. Every accepted change, including the one
         /// made by RefreshUI, is therefore persisted.
         /// </summary>
@@ -56,8 +57,8 @@ namespace OrderCentral.Xamarin.ViewModels
                     return;
                 }
 
-                _chosenDate = value.ToLocalTime();
-                _currentOrder.DeliveryDate = value.ToLocalTime();
+                _chosenDate = new DateTimeOffset(value).LocalDateTime;
+                _currentOrder.DeliveryDate = new DateTimeOffset(value).LocalDateTime;
                 _labelService.UpdateLabelOrder(_currentOrder as LabelOrder);
                 RaisePropertyChanged(() => ChosenDate);
 
@@ -152,7 +153,7 @@ namespace OrderCentral.Xamarin.ViewModels
         {
             ItemsListSource = null;
             NumberOfItems = _currentOrder.Rows.Count.ToString();
-            ChosenDate = _currentOrder.DeliveryDate.DateTime;
+            ChosenDate = _currentOrder.DeliveryDate.LocalDateTime;
         }
         #endregion
 

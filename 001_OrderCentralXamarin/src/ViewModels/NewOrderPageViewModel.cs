@@ -95,11 +95,11 @@ namespace OrderCentral.Xamarin.ViewModels
             {
                 // The equality check compares the incoming value before it is converted to local
                 // time. While no order is loaded, a picked date is dropped and no change is
-                // raised.
+                // raised. A picked date has no kind and is taken as local time.
                 if (_chosenDate == value) { return; }
                 if (_currentOrder == null) { return; }
-                _chosenDate = value.ToLocalTime();
-                _currentOrder.DeliveryDate = value.ToLocalTime();
+                _chosenDate = new DateTimeOffset(value).LocalDateTime;
+                _currentOrder.DeliveryDate = new DateTimeOffset(value).LocalDateTime;
 
                 // Each accepted change is written to storage here, so the date needs no separate
                 // save step.
@@ -206,9 +206,9 @@ namespace OrderCentral.Xamarin.ViewModels
         {
             // When the picker closes, a delivery date already in the past becomes the minimum
             // again, so the picker can still display it.
-            if (_currentOrder.DeliveryDate.Date < DateTime.Now.ToLocalTime().Date)
+            if (_currentOrder.DeliveryDate.LocalDateTime.Date < DateTime.Now.ToLocalTime().Date)
             {
-                MinimumDeliveryDate = _currentOrder.DeliveryDate.DateTime;
+                MinimumDeliveryDate = _currentOrder.DeliveryDate.LocalDateTime;
             }
         }
         private void RefreshUI()
@@ -217,14 +217,14 @@ namespace OrderCentral.Xamarin.ViewModels
             // rebuild the rows.
             ItemsListSource = null;
             NumberOfItems = _currentOrder.Rows.Count.ToString();
-            if (_currentOrder.DeliveryDate.Date < DateTime.Now.ToLocalTime().Date)
+            if (_currentOrder.DeliveryDate.LocalDateTime.Date < DateTime.Now.ToLocalTime().Date)
             {
-                MinimumDeliveryDate = _currentOrder.DeliveryDate.DateTime;
+                MinimumDeliveryDate = _currentOrder.DeliveryDate.LocalDateTime;
             }          
 
             // This goes through the ChosenDate setter, which saves the order only when the date
             // differs from the stored value.
-            ChosenDate = _currentOrder.DeliveryDate.DateTime;
+            ChosenDate = _currentOrder.DeliveryDate.LocalDateTime;
         }
 
         protected async override void IconizedButtonTap()

@@ -101,7 +101,7 @@ namespace OrderCentral.Xamarin.ViewModels
                     newItems.Add(
                         new OrderLabelInventoryTitleListItem
                         {
-                            Title = !string.IsNullOrEmpty(o.TemplateName) ? o.TemplateName + "\n" + o.DeliveryDate.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd", ci) : o.DeliveryDate.DateTime.ToLocalTime().Date.ToString("yyyy-MM-dd", ci),
+                            Title = !string.IsNullOrEmpty(o.TemplateName) ? o.TemplateName + "\n" + o.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci) : o.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
                             NumberOfRows = o.Rows.Count,
                             Parent = o
                         });

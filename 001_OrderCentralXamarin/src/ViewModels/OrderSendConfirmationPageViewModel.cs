@@ -606,6 +606,10 @@ namespace OrderCentral.Xamarin.ViewModels
                     var success = await DeleteTemplate(_orderConfirmation.TemplateName);
                     if (success)
                     {
+                        // The confirmation no longer names the deleted template, so reopening it
+                        // shows the star off.
+                        _orderConfirmation.TemplateName = null;
+                        _orderService.UpdateOrderConfirmation(_orderConfirmation);
                         await DialogService.ShowAlertAsync(Resources.Localization.OrderSendConfirmationTemplateDeleted, Resources.Localization.OrderSendConfirmationTemplateTitle, Resources.Localization.OK);
                     }
                     else
@@ -948,6 +952,9 @@ namespace OrderCentral.Xamarin.ViewModels
         private int GetWarningOrFailedRows(IList<OrderRowConfirmation> rows)
         {
             int reuslt = 0;
+            // A null row list counts no rows, as the ordered count does.
+            if (rows == null)
+                return reuslt;
             foreach (OrderRowConfirmation row in rows)
             {
                 if (row.Error)

@@ -44,6 +44,14 @@ namespace OrderCentral.Xamarin.Views
                 ViewModelLocator.Resolve<INavigationService>().NavigateToAsync<UpdatePageViewModel>(true));
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // OnAppearing subscribes again, so each message has one handler while the page shows.
+            MessagingCenter.Unsubscribe<object>(this, "PresentMasterMenu");
+            MessagingCenter.Unsubscribe<object, bool>(this, "UserHasLoggedIn");
+        }
+
         void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             var item = e.SelectedItem as RootPageMenuItem;

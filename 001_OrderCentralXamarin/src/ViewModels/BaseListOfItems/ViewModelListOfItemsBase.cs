@@ -464,9 +464,9 @@ namespace OrderCentral.Xamarin.ViewModels.BaseListOfItems
 
         protected virtual void SaveTemporaryQuantity()
         {
-            // Only positive quantities are written, so 0 or a sentinel leaves the row's quantity
-            // unchanged.
-            if (_temporaryNewQuantity > 0)
+            // Any typed quantity, 0 included, is written; the -1 sentinel leaves the row's
+            // quantity unchanged.
+            if (_temporaryNewQuantity >= 0)
             {
                 _selectedItem.ParentItem.Quantity = _temporaryNewQuantity;
             }
