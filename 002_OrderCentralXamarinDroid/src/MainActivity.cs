@@ -64,7 +64,7 @@ namespace OrderCentral.Xamarin.Droid
             Analytics.SetEnabledAsync(true);
 
             // When permissions are missing, Forms is not started here; OnRequestPermissionsResult
-            // starts it once every permission is granted.
+            // starts it once they are answered.
             if (CheckPermissions())
             {
                 global::Xamarin.Essentials.Platform.Init(this, bundle);
@@ -102,21 +102,15 @@ namespace OrderCentral.Xamarin.Droid
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
-            // Any single denial leaves Forms uninitialized, and nothing in this activity asks
-            // again.
-            var granted = true;
-            foreach (var result in grantResults)
-                if (result != Permission.Granted)
-                    granted = false;
+            // The result is passed on whatever was answered, and Forms starts either way: a
+            // denied permission leaves only what needs it (the camera of the scanner) without it.
+            global::Xamarin.Essentials.Platform.Init(this, null);
+            global::Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
-            if (granted)
-            {
-                global::Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
-
-                // No saved state is passed, since this path runs after the permission prompt
-                // rather than from OnCreate.
-                InitXamarinForms(null);
-            }
+            // No saved state is passed, since this path runs after the permission prompt rather
+            // than from OnCreate.
+            InitXamarinForms(null);
         }
 
         private void MakeWakeLock()

@@ -27,8 +27,8 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
 
             if (Control != null)
             {
-                // A null font family returns early here, but in OnElementPropertyChanged it throws
-                // and that exception is swallowed.
+                // A null or Font Awesome font family keeps the Forms size, here and in
+                // OnElementPropertyChanged.
                 if (Element.FontFamily == null || Element.FontFamily.ToLower().Contains("awesome"))
                 {
                     return;
@@ -47,11 +47,13 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
         {
             try
             {
+                // Base handling runs first, so every label applies its property changes; the size
+                // update below then replaces the Forms font size.
+                base.OnElementPropertyChanged(sender, e);
+
                 var fontSize = Element.FontSize;
 
-                // For Font Awesome labels this return also skips base.OnElementPropertyChanged, so
-                // their property changes are not applied.
-                if (Element.FontFamily.ToLower().Contains("awesome"))
+                if (Element.FontFamily == null || Element.FontFamily.ToLower().Contains("awesome"))
                 {
                     return;
                 }
@@ -59,9 +61,6 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
                 var androidFontSize = Resources.GetDimension(GetAndroidFontSize(fontSize));
 
                 UpdateAndroidFont(androidFontSize);
-
-                // Base handling runs after the size update, and only if nothing above threw.
-                base.OnElementPropertyChanged(sender, e);
             }
             catch (System.ObjectDisposedException objEx)
             {

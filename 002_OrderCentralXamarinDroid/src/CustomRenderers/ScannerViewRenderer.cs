@@ -91,6 +91,8 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
                 _picker.Dispose();
                 MessagingCenter.Unsubscribe<OrderCentral.Xamarin.Interfaces.IBarcodeScannerHandler, Boolean>(this, "ScannerButtonTappedCustomRenderer");
                 MessagingCenter.Unsubscribe<object>(this, ActivityStartMessage);
+                MessagingCenter.Unsubscribe<object>(this, ActivityStopMessage);
+                MessagingCenter.Unsubscribe<object>(this, "ScannerCleanup");
             }
             if (e.NewElement != null) // Subscribe
             {

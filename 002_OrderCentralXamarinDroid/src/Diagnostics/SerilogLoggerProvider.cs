@@ -26,7 +26,6 @@ namespace OrderCentral.Xamarin.Droid.Diagnostics
                 Log.Logger = new Serilog.LoggerConfiguration()
 					.MinimumLevel.ControlledBy(loggingLevelSwitchForFileLog)
 					.WriteTo.Sink<FileLogSink>(LogEventLevel.Verbose)
-					.MinimumLevel.Information()
 					.WriteTo.Sink<LogCatSink>(LogEventLevel.Verbose)
 					.CreateLogger();
 			}

@@ -40,9 +40,9 @@ namespace OrderCentral.Xamarin.Droid.Services
                 intent.PutExtra(key, data[key]);
             }
 
-            // The request code is the same fixed id for every notification, and OneShot means the
-            // intent can be used only once.
-            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+            // The request code is the same fixed id for every notification, so UpdateCurrent puts
+            // this push's extras on it; OneShot means the intent can be used only once.
+            var pendingIntent = PendingIntent.GetActivity(this, MainActivity.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                 .SetContentTitle(title)
