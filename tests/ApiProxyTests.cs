@@ -52,9 +52,11 @@ namespace OrderCentral.Tests
             var token = await Proxy().GetTokenForMessagesApi(new GetTokenForMessagesApiRequest { Username = "S100", Password = "store-key-100" }, StubServerHost.Address);
             var messages = await Proxy().GetMessages(request, StubServerHost.Address, token);
             var refused = await Proxy().GetMessages(request, StubServerHost.Address, "stale");
+            var noToken = await Proxy().GetTokenForMessagesApi(new GetTokenForMessagesApiRequest { Username = "S100", Password = "wrong" }, StubServerHost.Address);
 
             Assert.That(messages.Result.Select(m => m.MessageId), Is.EquivalentTo(new[] { "M1", "M2", "M3" }));
             Assert.That(refused.ErrorMessage, Does.Contain("Unauthorized"));
+            Assert.That(noToken, Is.Null);
         }
             private const string Store = "S100", Key = "store-key-100";
 

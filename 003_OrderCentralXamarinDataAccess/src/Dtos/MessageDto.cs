@@ -75,17 +75,18 @@ namespace OrderCentral.Xamarin.DataAccess.Dtos
         }
 
         /// <summary>
-        /// XORs the hashes of the compared fields, with a null string contributing 0.
+        /// XORs the hashes of the compared fields, with a null string hashed as an empty one, as
+        /// Equals compares it.
         /// </summary>
         public override int GetHashCode()
         {
-            var hashProductCode = MessageId == null ? 0 : MessageId.GetHashCode();
+            var hashProductCode = (MessageId ?? String.Empty).GetHashCode();
             var hashProductType = Type.GetHashCode();
             var hashProductSubType = SubType.GetHashCode();
-            var hashProductSender = Sender == null ? 0 : Sender.GetHashCode();
-            var hashProductTitle = Title == null ? 0 : Title.GetHashCode();
-            var hashProductText = Text == null ? 0 : Text.GetHashCode();
-            var hashProductData = Data == null ? 0 : Data.GetHashCode();
+            var hashProductSender = (Sender ?? String.Empty).GetHashCode();
+            var hashProductTitle = (Title ?? String.Empty).GetHashCode();
+            var hashProductText = (Text ?? String.Empty).GetHashCode();
+            var hashProductData = (Data ?? String.Empty).GetHashCode();
             var hashProductAvailableFromUTC = AvailableFromUTC.GetHashCode();
             // Int fields hash to their own value, so Type 2 and SubType 3 contribute 2 ^ 3 = 1 to
             // the result.

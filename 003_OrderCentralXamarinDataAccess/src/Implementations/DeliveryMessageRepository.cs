@@ -82,6 +82,7 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
                         .ToList();
                 foreach (var delivery in deliveries)
                 {
+                    Connection.Table<DeliveryLoadCarrier>().Delete(i => i.DeliveryId == delivery.DeliveryId);
                     Connection.Delete(delivery);
                 }
                 foreach (var delivery in deliveryMessage.Deliveries)

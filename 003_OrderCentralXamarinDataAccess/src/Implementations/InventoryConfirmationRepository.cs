@@ -2,7 +2,8 @@
  * Keeps inventory confirmations and their row confirmations in two SQLite tables, where a row
  * belongs to a confirmation when its OrderId equals that confirmation's InventoryId as text. Reads
  * attach the rows to each confirmation, and inserts merge by InventoryId, updating a stored
- * confirmation when exactly one matches. Writes run under the base class's DbLock.
+ * confirmation and replacing its rows when exactly one matches. Writes run under the base class's
+ * DbLock.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -66,9 +67,12 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
                 }
                 else
                 {
-                    // Taking the stored Id turns the write into an update of that row.
+                    // Taking the stored Id turns the write into an update of that row; its stored
+                    // row confirmations are removed, as the new ones are inserted below.
                     inventoryConfirmation.Id = existingClosingReport.Id;
                     Connection.Update(inventoryConfirmation);
+                    var rowOrderId = invId.ToString();
+                    Connection.Table<InventoryRowConfirmation>().Delete(o => o.OrderId == rowOrderId);
                 }
                 // The true argument runs all the row inserts in one transaction.
                 Connection.InsertAll(inventoryConfirmation.Confirmations, true); // Recursive Insert replacement to sqlite.net-pcl

@@ -675,7 +675,7 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
 
         /// <summary>
         /// Posts the credentials request to the message service's authenticate path and returns the
-        /// reply as a plain string.
+        /// reply as a plain string, or null when the request fails.
         /// </summary>
         public async Task<string> GetTokenForMessagesApi(GetTokenForMessagesApiRequest request, string messageApiUrl)
         {
@@ -689,9 +689,8 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
             }
             catch (Exception ex)
             {
-                // On any exception the exception message is returned in place of a token, through
-                // the same string return value.
-                return ex.Message;
+                // On any exception no token is returned, so the caller keeps its token empty.
+                return null;
             }
             return response;
         }

@@ -22,9 +22,13 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
             lock (DbLock)
             {
                 // Rows are inserted as given, and their OrderId is not set here. Callers must fill
-                // it in, or AllWithRows will not find the rows.
-                Connection.Insert(orderConfirmation);
-                Connection.InsertAll(orderConfirmation.Rows);
+                // it in, or AllWithRows will not find the rows. Header and rows are written in one
+                // transaction.
+                Connection.RunInTransaction(() =>
+                {
+                    Connection.Insert(orderConfirmation);
+                    Connection.InsertAll(orderConfirmation.Rows);
+                });
             }
         }
 

@@ -39,9 +39,8 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
         {
             lock (DbLock)
             {
-                // The query is deferred: it runs when the caller enumerates the result, after this
-                // method has returned and the lock has been released.
-                return Connection.Table<T>().AsEnumerable();
+                // The query runs here, while the lock is held.
+                return Connection.Table<T>().ToList();
             }
         }
 

@@ -437,12 +437,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
             try
             {
                 // If OrderId can't be converted to an int, the exception is swallowed and
-                // InventoryId keeps its default value.
+                // InventoryId is 0.
                 confirmation.InventoryId = Convert.ToInt32(response.OrderId);
             }
             catch (Exception)
             {
-                confirmation.Id = 0;
+                confirmation.InventoryId = 0;
             }
 
             // A reply with no Lines gives a confirmation with no rows.

@@ -1,7 +1,7 @@
 /*
  * Keeps image files on the device in step with the image rows in the repository. On construction
  * it builds the image folder path and tries to create the folder. Save then writes or deletes one
- * file per image, depending on its Deleted flag, before it upserts the whole batch. GetFullPath
+ * file per image, depending on its Deleted flag, before it upserts the images that are kept. GetFullPath
  * supplies the file name for every read, write and delete. DeleteAll clears both the repository
  * and the folder.
  */
@@ -108,8 +108,8 @@ namespace OrderCentral.Xamarin.Services.Implementations
                     }
                 }
 
-                // Upserts the whole input list, including images whose file write failed.
-                return new RepositoryResult<int>(itemImageRepository.InsertOrReplaceAll(images), UpsertAction.Update);
+                // Upserts every image not deleted above, including images whose file write failed.
+                return new RepositoryResult<int>(itemImageRepository.InsertOrReplaceAll(images.Where(i => !i.Deleted)), UpsertAction.Update);
             }
             catch (Exception ex)
             {

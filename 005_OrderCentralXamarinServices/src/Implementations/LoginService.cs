@@ -1,8 +1,8 @@
 /*
  * Signs the store in against the ordering server and stores the returned customer name and store
- * id, together with the given customer id and shared key, in settings. When the reply carries both
- * a store id and a customer name, local data in six services is wiped. A transport error returns
- * its message, and an exception is logged and returns a false value.
+ * id, together with the given customer id and shared key, in settings, and wipes local data in six
+ * services. A reply that lacks the store id or the customer name changes nothing and returns a false
+ * value. A transport error returns its message, and an exception is logged and returns a false value.
  */
 using System;
 using System.Threading.Tasks;
@@ -68,22 +68,24 @@ namespace OrderCentral.Xamarin.Services.Implementations
 					return new ServiceResult<bool>(result.ErrorMessage);
 				}
 
-				// Settings are written before the check below, so a reply lacking store id or
-				// customer name still replaces the stored credentials while keeping local data.
+				// A reply lacking store id or customer name is a failed login: the stored
+				// credentials and the local data stay as they are.
+				if (string.IsNullOrEmpty(result.Result.StoreId) || string.IsNullOrEmpty(result.Result.CustomerName))
+				{
+					return new ServiceResult<bool>(false);
+				}
+
 				settingsService.CustomerName = result.Result.CustomerName;
 				settingsService.CustomerId = customerId;
 				settingsService.StoreId = result.Result.StoreId;
 				settingsService.SharedKey = sharedKey;
 
-				if (!string.IsNullOrEmpty(result.Result.StoreId) && !string.IsNullOrEmpty(result.Result.CustomerName))
-				{
-					_itemService.DeleteAll();
-					_labelService.DeleteAll();
-					_inventoryService.DeleteAll();
-					_orderService.DeleteAll();
-					_imageService.DeleteAll();
-					_orderTemplateService.ClearAllLocalData();
-				}
+				_itemService.DeleteAll();
+				_labelService.DeleteAll();
+				_inventoryService.DeleteAll();
+				_orderService.DeleteAll();
+				_imageService.DeleteAll();
+				_orderTemplateService.ClearAllLocalData();
 
 				return new ServiceResult<bool>(true);
 			}

@@ -89,89 +89,97 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 return true;
 
             _isSyncRunning = true;
-            _orderCentralApiProxy.UpdateServerAddress(settingsService.ServerAddress);
-            // Client settings are loaded from the ids held in settings rather than from the
-            // customerId and storeId parameters; they supply the MessageApiUrl that is checked
-            // below and used for both API calls.
-            await clientSettingsService.LoadClientSettings(sharedKey, settingsService.ClientId,
-                settingsService.StoreId, settingsService.ServerAddress);
-            if (!string.IsNullOrEmpty(clientSettingsService.MessageApiUrl))
+            // The finally clears the flag also when a step throws, so a later sync runs again.
+            try
             {
-                // RelativeOrAbsolute also accepts relative strings, so only strings that fail as
-                // both an absolute and a relative URI are rejected.
-                if (!Uri.IsWellFormedUriString(clientSettingsService.MessageApiUrl, UriKind.RelativeOrAbsolute))
+                _orderCentralApiProxy.UpdateServerAddress(settingsService.ServerAddress);
+                // Client settings are loaded from the ids held in settings rather than from the
+                // customerId and storeId parameters; they supply the MessageApiUrl that is checked
+                // below and used for both API calls.
+                await clientSettingsService.LoadClientSettings(sharedKey, settingsService.ClientId,
+                    settingsService.StoreId, settingsService.ServerAddress);
+                if (!string.IsNullOrEmpty(clientSettingsService.MessageApiUrl))
                 {
-                    logger.LogError($"Error Message API url '{clientSettingsService.MessageApiUrl}' is invalid");
-                    _isSyncRunning = false;
-                    return false;
-                }
-            }
-            else
-            {
-                _isSyncRunning = false;
-                logger.LogError("Error Message API url is missing");
-                return false;
-            }
-
-            await GetTokenForMessagesApiFromServerAsync(storeId, sharedKey);
-            if (string.IsNullOrEmpty(settingsService.TokenForMessagesApi))
-            {
-                logger.LogError("Error authorizing user to Message API");
-                _isSyncRunning = false;
-                return false;
-            }
-
-            GetMessagesRequest request = new GetMessagesRequest()
-            {
-                StoreId = storeId,
-                CustomerId = customerId
-            };
-
-            ServiceResult<List<MessageDto>> response = await _orderCentralApiProxy.GetMessages(request,
-                clientSettingsService.MessageApiUrl, settingsService.TokenForMessagesApi);
-            if (response.HasError || response.Result == null)
-            {
-                // Only an error message containing this exact text leads to one token renewal and
-                // a single retry; any other error message ends the sync with false.
-                if (response.ErrorMessage.Contains("Unauthorized"))
-                {
-                    //Invalid token, renew login and retry
-                    logger.LogError(
-                        $"Error connecting to Message API with message '{response.ErrorMessage}'");
-                    // Clearing the cached token is what makes the helper request a fresh one
-                    // instead of returning early.
-                    settingsService.TokenForMessagesApi = "";
-                    await GetTokenForMessagesApiFromServerAsync(storeId, sharedKey);
-                    response = await _orderCentralApiProxy.GetMessages(request,
-                        clientSettingsService.MessageApiUrl, settingsService.TokenForMessagesApi);
-                    if (response.HasError || response.Result == null)
+                    // RelativeOrAbsolute also accepts relative strings, so only strings that fail as
+                    // both an absolute and a relative URI are rejected.
+                    if (!Uri.IsWellFormedUriString(clientSettingsService.MessageApiUrl, UriKind.RelativeOrAbsolute))
                     {
+                        logger.LogError($"Error Message API url '{clientSettingsService.MessageApiUrl}' is invalid");
                         _isSyncRunning = false;
-                        logger.LogError("Error retrieving messages from Message API");
                         return false;
                     }
                 }
                 else
                 {
                     _isSyncRunning = false;
-                    logger.LogError("Error retrieving messages from Message API");
+                    logger.LogError("Error Message API url is missing");
                     return false;
                 }
+
+                await GetTokenForMessagesApiFromServerAsync(storeId, sharedKey);
+                if (string.IsNullOrEmpty(settingsService.TokenForMessagesApi))
+                {
+                    logger.LogError("Error authorizing user to Message API");
+                    _isSyncRunning = false;
+                    return false;
+                }
+
+                GetMessagesRequest request = new GetMessagesRequest()
+                {
+                    StoreId = storeId,
+                    CustomerId = customerId
+                };
+
+                ServiceResult<List<MessageDto>> response = await _orderCentralApiProxy.GetMessages(request,
+                    clientSettingsService.MessageApiUrl, settingsService.TokenForMessagesApi);
+                if (response.HasError || response.Result == null)
+                {
+                    // Only an error message containing this exact text leads to one token renewal and
+                    // a single retry; any other error message ends the sync with false.
+                    if (response.ErrorMessage.Contains("Unauthorized"))
+                    {
+                        //Invalid token, renew login and retry
+                        logger.LogError(
+                            $"Error connecting to Message API with message '{response.ErrorMessage}'");
+                        // Clearing the cached token is what makes the helper request a fresh one
+                        // instead of returning early.
+                        settingsService.TokenForMessagesApi = "";
+                        await GetTokenForMessagesApiFromServerAsync(storeId, sharedKey);
+                        response = await _orderCentralApiProxy.GetMessages(request,
+                            clientSettingsService.MessageApiUrl, settingsService.TokenForMessagesApi);
+                        if (response.HasError || response.Result == null)
+                        {
+                            _isSyncRunning = false;
+                            logger.LogError("Error retrieving messages from Message API");
+                            return false;
+                        }
+                    }
+                    else
+                    {
+                        _isSyncRunning = false;
+                        logger.LogError("Error retrieving messages from Message API");
+                        return false;
+                    }
+                }
+
+                //Add any possible missing messages
+                UpdateDbWithFetchedMessages(response.Result);
+
+                //Delete any outdated local message
+                RemoveMessagesFromDb(messageRepository.All().Where(item =>
+                    !response.Result.Any(item2 => item2.MessageId == item.MessageId)).ToList());
+
+                // Runs after the server-driven removals, so it can only affect delivery messages that
+                // the server still lists but the delivery service reports as outdated.
+                ClearOutdatedDeliveries();
+
+                _isSyncRunning = false;
+                return true;
             }
-
-            //Add any possible missing messages
-            UpdateDbWithFetchedMessages(response.Result);
-
-            //Delete any outdated local message
-            RemoveMessagesFromDb(messageRepository.All().Where(item =>
-                !response.Result.Any(item2 => item2.MessageId == item.MessageId)).ToList());
-
-            // Runs after the server-driven removals, so it can only affect delivery messages that
-            // the server still lists but the delivery service reports as outdated.
-            ClearOutdatedDeliveries();
-
-            _isSyncRunning = false;
-            return true;
+            finally
+            {
+                _isSyncRunning = false;
+            }
         }
 
         /// <summary>
@@ -341,7 +349,6 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 // message's Data and MessageId.
                 if (m.Type == MessageType.Delivery)
                     deliveryMessageService.RemoveDeliveryFromDb(m.Data, m.MessageId);
-                messageRepository.Delete(m);
                 DeleteMessage(m);
             }
 

@@ -366,17 +366,16 @@ namespace OrderCentral.Xamarin.Services.Implementations
             
             // Starts from an empty row list, so only template rows end up in the order.
             createResult.Result.Rows = new List<IBaseRow>();
-            // Row ids are numbered 1, 2, 3 in template order; since each row is inserted at index
-            // 0, the in-memory list ends up reversed, so template rows A, B, C appear as C, B, A.
-            int rowCounter = 1;
+            // Each row gets a new id from the database when it is saved; since each row is inserted
+            // at index 0, the in-memory list ends up reversed, so template rows A, B, C appear as
+            // C, B, A.
             foreach (var orderTemplateRow in template.Rows)
             {
                 var orderRow = new OrderRow
                 {
                     ItemId = orderTemplateRow.ItemId,
                     OrderId = createResult.Result.Id,
-                    Quantity = orderTemplateRow.Quantity,
-                    Id = rowCounter++
+                    Quantity = orderTemplateRow.Quantity
                 };
 
                 orderRow.Item = itemService.Get(orderRow.ItemId);

@@ -209,6 +209,8 @@ namespace OrderCentral.Xamarin.Services.Implementations
             // This runs outside the try, so a null confirmation throws to the caller instead of
             // returning a failed result.
             this.logger.LogInformation($"Creating order template with name '{confirmation.TemplateName}'");
+            // As in the fetch, the request goes to the address currently in settings.
+            this.orderCentralApiProxy.UpdateServerAddress(this.settingsService.ServerAddress);
 
             try
             {
@@ -273,6 +275,8 @@ namespace OrderCentral.Xamarin.Services.Implementations
         public async Task<ServiceResult<bool>> UpdateAsync(OrderTemplate template)
         {
             this.logger.LogInformation($"Updating order template '{template.Name}' ({template.Id})");
+            // As in the fetch, the request goes to the address currently in settings.
+            this.orderCentralApiProxy.UpdateServerAddress(this.settingsService.ServerAddress);
 
             try
             {
@@ -292,8 +296,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 }
 
                 // The local copy is refreshed only after the server accepts the change. Upsert
-                // then replaces the stored rows with template.Rows.
-                this.Upsert(template);
+                // then replaces the stored rows with template.Rows; its failure is returned.
+                var upsertResult = this.Upsert(template);
+                if (upsertResult.HasError)
+                {
+                    return new ServiceResult<bool>(upsertResult.ErrorMessage);
+                }
 
                 return new ServiceResult<bool>(true);
             }
@@ -311,6 +319,8 @@ namespace OrderCentral.Xamarin.Services.Implementations
         public async Task<ServiceResult<bool>> DeleteAsync(OrderTemplate template)
         {
             this.logger.LogInformation($"Deleting order template '{template.Name}' ({template.Id})");
+            // As in the fetch, the request goes to the address currently in settings.
+            this.orderCentralApiProxy.UpdateServerAddress(this.settingsService.ServerAddress);
 
             try
             {
@@ -428,11 +438,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
         }
 
         /// <summary>
-        /// Calls DeleteAll on the template repository only; the row repository is not called here.
+        /// Clears the template and template row repositories.
         /// </summary>
         public void ClearAllLocalData()
         {
             this.orderTemplateRepository.DeleteAll();
+            this.orderTemplateRowRepository.DeleteAll();
         }
     }
 }

@@ -416,7 +416,8 @@ namespace OrderCentral.Xamarin.Services.Implementations
                     }
 
                     // Each received image is matched to items by ItemId, and every match gets
-                    // ImageSource set to the image id before the matches are upserted.
+                    // ImageSource set to the image id before the matches are upserted; a failed
+                    // upsert ends the update with its error.
                     foreach (var itemImage in itemImages)
                     {
                         var items = _itemService.GetByItemId(itemImage.Id);
@@ -426,7 +427,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
                             item.ImageSource = itemImage.Id;
                         }
                         
-                        _itemService.UpsertAll(items);
+                        var upserted = _itemService.UpsertAll(items);
+                        if (upserted.HasError)
+                        {
+                            return new ServiceResult<int>(upserted.ErrorMessage);
+                        }
                     }
 
                     // itemImages is non-empty here because of the break above, so Last is safe.
@@ -453,13 +458,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
         public async Task<ServiceResult<bool>> SendClientLog()
         {
             _orderCentralApiProxy.UpdateServerAddress(_settingsService.ServerAddress);
-            // The read happens before the try block, so an exception from it goes to the caller
-            // rather than into an error result.
-            var bytes = await _fileSystem.Read(_settingsService.LogPath);
-            var log = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
-
             try
             {
+                // A log file that is missing or can't be read gives an error result.
+                var bytes = await _fileSystem.Read(_settingsService.LogPath);
+                var log = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+
                 var request = new StoreClientLogRequest
                 {
                     StoreId = _settingsService.StoreId,
