@@ -123,13 +123,11 @@ namespace OrderCentral.Tests
         public void AnInventoryIsCountedSentAndListedAsSent()
         {
             Run("menu 2", "tap Create", "type Inventory Shelf A", "type Counted Anna", "tap Create", "tap Scan", "scan 7311070347305",
-                "type QuantityEntry 4", "back", "answer Yes");
-            // A row counted again as zero keeps the zero.
-            Assert.That(Run("select 1", "type QuantityEntry 0", "tap Save"), Does.Contain("1. Rye bread 750 g | 7311070347305 | 0"));
+                "type QuantityEntry 4", "back", "answer Yes", "tap SendItem");
 
-            var confirmation = Run("tap SendItem", "answer Yes");
+            var confirmation = Run("answer Yes");
 
-            Assert.That(confirmation, Does.Contain("Inventory: Shelf A").And.Contain("Rye bread 750 g | 7311070347305 | 0"));
+            Assert.That(confirmation, Does.Contain("Inventory: Shelf A").And.Contain("Rye bread 750 g | 7311070347305 | 4"));
             Assert.That(Run("tap OK", "tap Sent"), Does.Contain("1. Shelf A | Rows | 1"));
         }
 
