@@ -105,13 +105,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
                     if (!Uri.IsWellFormedUriString(clientSettingsService.MessageApiUrl, UriKind.RelativeOrAbsolute))
                     {
                         logger.LogError($"Error Message API url '{clientSettingsService.MessageApiUrl}' is invalid");
-                        _isSyncRunning = false;
                         return false;
                     }
                 }
                 else
                 {
-                    _isSyncRunning = false;
                     logger.LogError("Error Message API url is missing");
                     return false;
                 }
@@ -120,7 +118,6 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 if (string.IsNullOrEmpty(settingsService.TokenForMessagesApi))
                 {
                     logger.LogError("Error authorizing user to Message API");
-                    _isSyncRunning = false;
                     return false;
                 }
 
@@ -149,14 +146,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
                             clientSettingsService.MessageApiUrl, settingsService.TokenForMessagesApi);
                         if (response.HasError || response.Result == null)
                         {
-                            _isSyncRunning = false;
                             logger.LogError("Error retrieving messages from Message API");
                             return false;
                         }
                     }
                     else
                     {
-                        _isSyncRunning = false;
                         logger.LogError("Error retrieving messages from Message API");
                         return false;
                     }
@@ -173,7 +168,6 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 // the server still lists but the delivery service reports as outdated.
                 ClearOutdatedDeliveries();
 
-                _isSyncRunning = false;
                 return true;
             }
             finally
