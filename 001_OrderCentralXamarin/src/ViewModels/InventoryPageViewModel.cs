@@ -91,7 +91,7 @@ namespace OrderCentral.Xamarin.ViewModels
                     return;
 
                 _chosenDate = new DateTimeOffset(value).LocalDateTime;
-                _currentOrder.DeliveryDate = new DateTimeOffset(value).LocalDateTime;
+                _currentOrder.DeliveryDate = _chosenDate;
                 _inventoryService.UpdateInventory(_currentOrder as Inventory);
 
                 RaisePropertyChanged(() => ChosenDate);

@@ -58,7 +58,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 }
 
                 _chosenDate = new DateTimeOffset(value).LocalDateTime;
-                _currentOrder.DeliveryDate = new DateTimeOffset(value).LocalDateTime;
+                _currentOrder.DeliveryDate = _chosenDate;
                 _labelService.UpdateLabelOrder(_currentOrder as LabelOrder);
                 RaisePropertyChanged(() => ChosenDate);
 

@@ -99,7 +99,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 if (_chosenDate == value) { return; }
                 if (_currentOrder == null) { return; }
                 _chosenDate = new DateTimeOffset(value).LocalDateTime;
-                _currentOrder.DeliveryDate = new DateTimeOffset(value).LocalDateTime;
+                _currentOrder.DeliveryDate = _chosenDate;
 
                 // Each accepted change is written to storage here, so the date needs no separate
                 // save step.
