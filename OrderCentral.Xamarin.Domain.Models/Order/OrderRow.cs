@@ -58,7 +58,6 @@ namespace OrderCentral.Xamarin.Domain.Models.Order
             row.Quantity = Quantity;
             row.SupplierId = SupplierId;
             row.Updated = Updated;
-            row.Created = Created;
             return row;
         }
     }
