@@ -80,20 +80,20 @@ namespace OrderCentral.Xamarin.DataAccess.Dtos
         /// </summary>
         public override int GetHashCode()
         {
-            var hashProductCode = (MessageId ?? String.Empty).GetHashCode();
-            var hashProductType = Type.GetHashCode();
-            var hashProductSubType = SubType.GetHashCode();
-            var hashProductSender = (Sender ?? String.Empty).GetHashCode();
-            var hashProductTitle = (Title ?? String.Empty).GetHashCode();
-            var hashProductText = (Text ?? String.Empty).GetHashCode();
-            var hashProductData = (Data ?? String.Empty).GetHashCode();
-            var hashProductAvailableFromUTC = AvailableFromUTC.GetHashCode();
+            var hashMessageId = (MessageId ?? String.Empty).GetHashCode();
+            var hashType = Type.GetHashCode();
+            var hashSubType = SubType.GetHashCode();
+            var hashSender = (Sender ?? String.Empty).GetHashCode();
+            var hashTitle = (Title ?? String.Empty).GetHashCode();
+            var hashText = (Text ?? String.Empty).GetHashCode();
+            var hashData = (Data ?? String.Empty).GetHashCode();
+            var hashAvailableFromUTC = AvailableFromUTC.GetHashCode();
             // Int fields hash to their own value, so Type 2 and SubType 3 contribute 2 ^ 3 = 1 to
             // the result.
-            return hashProductCode ^ hashProductType ^ hashProductSubType
-                                   ^ hashProductSender ^ hashProductTitle
-                                   ^ hashProductText ^ hashProductData
-                                   ^ hashProductAvailableFromUTC;
+            return hashMessageId ^ hashType ^ hashSubType
+                                   ^ hashSender ^ hashTitle
+                                   ^ hashText ^ hashData
+                                   ^ hashAvailableFromUTC;
         }
 
         #endregion

@@ -441,16 +441,16 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
         }
 
         /// <summary>
-        /// Same flow for labels. The local variable name aside, it targets RegisterLabelEndPoint.
+        /// Same flow for labels, against RegisterLabelEndPoint.
         /// </summary>
         public async Task<ServiceResult<RegisterLabelResponse>> RegisterLabelAsync(RegisterLabelRequest request)
         {
-            var registerInventoryUri = new Uri(new Uri(CreateServicePath(serverAddress)), RegisterLabelEndPoint);
+            var registerLabelUri = new Uri(new Uri(CreateServicePath(serverAddress)), RegisterLabelEndPoint);
 
             RegisterLabelResponse response;
             try
             {
-                response = await restRepository.PostAsync<RegisterLabelResponse, RegisterLabelRequest>(registerInventoryUri.ToString(), request, "");
+                response = await restRepository.PostAsync<RegisterLabelResponse, RegisterLabelRequest>(registerLabelUri.ToString(), request, "");
             }
             catch (Exception ex)
             {
@@ -515,17 +515,16 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
         }
 
         /// <summary>
-        /// Only HttpRequestException is caught, and the whole templates response is returned. The
-        /// URI variable name aside, it targets GetOrderTemplatesEndPoint.
+        /// Only HttpRequestException is caught, and the whole templates response is returned.
         /// </summary>
         public async Task<ServiceResult<GetOrderTemplatesResponse>> GetOrderTemplates(GetOrderTemplatesRequest request)
         {
-            var getOrderHistoryUri = new Uri(new Uri(CreateServicePath(serverAddress)), GetOrderTemplatesEndPoint);
+            var getOrderTemplatesUri = new Uri(new Uri(CreateServicePath(serverAddress)), GetOrderTemplatesEndPoint);
 
             GetOrderTemplatesResponse response;
             try
             {
-                response = await restRepository.PostAsync<GetOrderTemplatesResponse, GetOrderTemplatesRequest>(getOrderHistoryUri.ToString(), request, "");
+                response = await restRepository.PostAsync<GetOrderTemplatesResponse, GetOrderTemplatesRequest>(getOrderTemplatesUri.ToString(), request, "");
             }
             catch (HttpRequestException ex)
             {
@@ -655,7 +654,7 @@ namespace OrderCentral.Xamarin.DataAccess.Implementations
             // must therefore be a non-null primitive: a null value makes Uri.EscapeDataString
             // throw, and an empty dictionary makes Aggregate throw. Both happen outside the try.
             var query = JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(request))
-                .Select(kvp => kvp.Key.ToString() + "=" + Uri.EscapeDataString(kvp.Value))
+                .Select(kvp => kvp.Key + "=" + Uri.EscapeDataString(kvp.Value))
                 .Aggregate((p1, p2) => p1 + "&" + p2);
 
             List<MessageDto> response;
