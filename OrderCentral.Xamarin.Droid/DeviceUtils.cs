@@ -16,9 +16,9 @@ namespace OrderCentral.Xamarin.Droid
             {
                 string serial = Android.OS.Build.GetSerial();
 
-                if ((Android.OS.Build.GetSerial().Length > 5) && !Android.OS.Build.GetSerial().Equals("unknown"))
+                if ((serial.Length > 5) && !serial.Equals("unknown"))
                 {
-                    deviceId = Android.OS.Build.GetSerial();
+                    deviceId = serial;
                 }
             }
             catch (Exception)

@@ -76,8 +76,6 @@ namespace OrderCentral.Xamarin.Droid
                 {
                     foreach (var key in Intent.Extras.KeySet())
                     {
-                        var value = Intent.Extras.Get(key);
-
                         if (key.ToLower() == "subtype")
                         {
                             string result = Intent.Extras.Get(key).JavaCast<Java.Lang.String>().ToString();
@@ -185,28 +183,28 @@ namespace OrderCentral.Xamarin.Droid
             if (toolbar != null && force)
             {
                 var colorPrimary = GetColor(Resource.Color.color_toolbar);
-                var btnRefresh = new ImageButton(this);
-                btnRefresh.SetImageDrawable(this.GetDrawable(Resource.Drawable.ic_refresh));
+                var btnSend = new ImageButton(this);
+                btnSend.SetImageDrawable(this.GetDrawable(Resource.Drawable.ic_refresh));
 
                 var layoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                 layoutParams.AddRule(LayoutRules.AlignParentRight);
 
-                btnRefresh.LayoutParameters = layoutParams;
-                btnRefresh.SetBackgroundColor(new Android.Graphics.Color(colorPrimary));
-                btnRefresh.SetColorFilter(Android.Graphics.Color.White);
-                btnRefresh.SetScaleType(ImageView.ScaleType.FitEnd);
+                btnSend.LayoutParameters = layoutParams;
+                btnSend.SetBackgroundColor(new Android.Graphics.Color(colorPrimary));
+                btnSend.SetColorFilter(Android.Graphics.Color.White);
+                btnSend.SetScaleType(ImageView.ScaleType.FitEnd);
                 // The button's clicks go to OnClick, which sends "BarcodeScannerPageSend".
-                btnRefresh.SetOnClickListener(this);
+                btnSend.SetOnClickListener(this);
 
                 var txt = new TextView(this);
-                var layoutParams1 = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
-                layoutParams1.AddRule(LayoutRules.AlignParentLeft);
-                txt.LayoutParameters = layoutParams1;
+                var textLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                textLayoutParams.AddRule(LayoutRules.AlignParentLeft);
+                txt.LayoutParameters = textLayoutParams;
 
                 var relativeLayout = new RelativeLayout(this);
-                var layoutParamsR = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent);
-                relativeLayout.LayoutParameters= layoutParamsR;
-                relativeLayout.AddView(btnRefresh);
+                var relativeLayoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent);
+                relativeLayout.LayoutParameters= relativeLayoutParams;
+                relativeLayout.AddView(btnSend);
                 relativeLayout.SetBackgroundColor(new Android.Graphics.Color(colorPrimary));
                 
                 toolbar.AddView(relativeLayout);
@@ -356,8 +354,6 @@ namespace OrderCentral.Xamarin.Droid
             {
                 foreach (var key in intent.Extras.KeySet())
                 {
-                    var value = intent.Extras.Get(key);
-
                     if (key.ToLower() == "subtype")
                     {
                         string result = intent.Extras.Get(key).JavaCast<Java.Lang.String>().ToString();

@@ -32,8 +32,8 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
                 // Margins are zeroed on both the renderer and the control, because each one adds
                 // its own spacing.
                 layoutParams.SetMargins(0, 0, 0, 0);
-                this.LayoutParameters = (layoutParams);
-                Control.LayoutParameters = (layoutParams);
+                this.LayoutParameters = layoutParams;
+                Control.LayoutParameters = layoutParams;
                 // remove inner spacing
                 Control.SetPadding(0, 0, 0, 0);
                 this.SetPadding(0, 0, 0, 0);

@@ -34,7 +34,7 @@ namespace OrderCentral.Xamarin.Droid.CustomRenderers
                 // cleanup message removed.
                 MessagingCenter.Subscribe<object>(this, ActivityStopMessage, stopSender =>
                 {
-                    MessagingCenter.Subscribe<object>(this, ActivityStartMessage, nsender =>
+                    MessagingCenter.Subscribe<object>(this, ActivityStartMessage, startSender =>
                     {
                         // Acts only if the picker created here is still the native control.
                         if (_picker != null && _picker == Control)

@@ -15,9 +15,9 @@ namespace OrderCentral.Xamarin.Droid.DependencyServices
 
         public void InitializeToolbar(bool force)
         {
-            if (Platform.CurrentActivity is MainActivity firstActivity)
+            if (Platform.CurrentActivity is MainActivity activity)
             {
-                firstActivity.SetToolbarActionBar(force);
+                activity.SetToolbarActionBar(force);
             }
         }
     }

@@ -10,9 +10,9 @@ namespace OrderCentral.Xamarin.Droid.DependencyServices
     /// </summary>
     class SerilogProviderDependencyService : ISerilogProviderDependencyService
     {
-        public void ProvideLoggerType(TinyIoCContainer contaier)
+        public void ProvideLoggerType(TinyIoCContainer container)
         {
-            contaier.Register<ILoggerProvider, SerilogLoggerProvider>();
+            container.Register<ILoggerProvider, SerilogLoggerProvider>();
         }
     }
 }

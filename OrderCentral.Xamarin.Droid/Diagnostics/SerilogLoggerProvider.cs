@@ -29,9 +29,8 @@ namespace OrderCentral.Xamarin.Droid.Diagnostics
 					.WriteTo.Sink<LogCatSink>(LogEventLevel.Verbose)
 					.CreateLogger();
 			}
-			catch (System.Exception ex)
+			catch (System.Exception)
 			{
-				string message = ex.Message;
 			}			
 		}
 
