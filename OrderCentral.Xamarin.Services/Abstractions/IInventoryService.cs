@@ -27,11 +27,11 @@ namespace OrderCentral.Xamarin.Services.Abstractions
 		/// <summary>
 		/// shouldSaveToDB chooses whether the added row is also persisted.
 		/// </summary>
-		void AddInventoryRowToInventory(Inventory order, InventoryRow row, bool shouldSaveToDB);
+		void AddInventoryRowToInventory(Inventory inventory, InventoryRow row, bool shouldSaveToDB);
 
-		Inventory DeleteRowFromOrder(Inventory order, InventoryRow row);
+		Inventory DeleteRowFromOrder(Inventory inventory, InventoryRow row);
 
-		bool UpdateInventory(Inventory order);
+		bool UpdateInventory(Inventory inventory);
 
 		IList<InventoryConfirmation> GetHistory();
 

@@ -80,13 +80,13 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 inventory.Rows =
                     new List<IBaseRow>(inventoryRowRepository.All().Where(r => r.InventoryId == inventory.Id)
                         .OrderByDescending(a => a.Id));
-                var i = MapInventoryToDto(inventory);
-                i.Lines = MapInventoryRowsToDto(inventory.Rows).ToList();
+                var inventoryDto = MapInventoryToDto(inventory);
+                inventoryDto.Lines = MapInventoryRowsToDto(inventory.Rows).ToList();
                 var request = new RegisterInventoryRequest
                 {
                     StoreId = settingsService.StoreId,
                     SharedKey = settingsService.SharedKey,
-                    Inventory = i
+                    Inventory = inventoryDto
                 };
 
                 var response = await orderCentralApiProxy.RegisterInventoryAsync(request);
@@ -272,11 +272,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
         {
             try
             {
-                Inventory order = inventoryRepository.Get(inventoryId);
-                order.Rows = new List<IBaseRow>(inventoryRowRepository.All().Where(r => r.InventoryId == order.Id)
+                Inventory inventory = inventoryRepository.Get(inventoryId);
+                inventory.Rows = new List<IBaseRow>(inventoryRowRepository.All().Where(r => r.InventoryId == inventory.Id)
                     .OrderByDescending(a => a.Id));
-                FillInventoryWithItems(order);
-                return order;
+                FillInventoryWithItems(inventory);
+                return inventory;
             }
             catch (Exception e)
             {
@@ -289,21 +289,21 @@ namespace OrderCentral.Xamarin.Services.Implementations
         /// Keeps the in-memory sheet in step with a changed row and, when asked, saves the row too;
         /// the sheet's Id is always copied onto the row first.
         /// </summary>
-        public void AddInventoryRowToInventory(Inventory order, InventoryRow row, bool shouldSaveToDB)
+        public void AddInventoryRowToInventory(Inventory inventory, InventoryRow row, bool shouldSaveToDB)
         {
-            row.InventoryId = order.Id;
+            row.InventoryId = inventory.Id;
             if (!row.IsUpdatingQty)
             {
                 // Inserting at the front keeps the same newest-first order that reloads produce by
                 // sorting on descending Id.
-                order.Rows.Insert(0, row);
+                inventory.Rows.Insert(0, row);
             }
             else
             {
                 // Only Price and Quantity are copied onto the row already in the list with the
                 // same Id; if no row matches, the list stays unchanged, but the row is still saved
                 // below.
-                foreach (InventoryRow r in order.Rows)
+                foreach (InventoryRow r in inventory.Rows)
                 {
                     if (r != null && r.Id == row.Id)
                     {
@@ -323,9 +323,9 @@ namespace OrderCentral.Xamarin.Services.Implementations
         /// One item lookup per row; the placeholder keeps the row's ItemId so the row can still be
         /// identified.
         /// </summary>
-        private void FillInventoryWithItems(Inventory order)
+        private void FillInventoryWithItems(Inventory inventory)
         {
-            foreach (var row in order.Rows)
+            foreach (var row in inventory.Rows)
             {
                 var item = itemService.Get(row.ItemId);
 
@@ -342,17 +342,17 @@ namespace OrderCentral.Xamarin.Services.Implementations
         /// After deleting, the rows are reloaded from storage instead of being removed from the
         /// list, so the returned sheet matches the database; on any error it returns null.
         /// </summary>
-        public Inventory DeleteRowFromOrder(Inventory order, InventoryRow row)
+        public Inventory DeleteRowFromOrder(Inventory inventory, InventoryRow row)
         {
             try
             {
                 inventoryRowRepository.Delete(row);
-                order.Rows = new List<IBaseRow>(inventoryRowRepository.All().Where(l => l.InventoryId == order.Id)
+                inventory.Rows = new List<IBaseRow>(inventoryRowRepository.All().Where(l => l.InventoryId == inventory.Id)
                     .OrderByDescending(a => a.Id));
-                FillInventoryWithItems(order);
+                FillInventoryWithItems(inventory);
                 logger.LogInformation(
-                    $"Inventory row with id '{row.Id}', item '{row.ItemId}' and quantity '{row.Quantity}' was deleted from order with id '{order.Id}'");
-                return order;
+                    $"Inventory row with id '{row.Id}', item '{row.ItemId}' and quantity '{row.Quantity}' was deleted from order with id '{inventory.Id}'");
+                return inventory;
             }
             catch (Exception e)
             {
@@ -449,7 +449,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
             if (response.Lines != null)
                 foreach (var line in response.Lines)
                 {
-                    var iConf = new InventoryRowConfirmation
+                    var rowConfirmation = new InventoryRowConfirmation
                     {
                         ItemId = line.ItemId,
                         Status = ConfirmationStatusHelpers.ConvertFrom(line.Status),
@@ -463,11 +463,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
                     // The price is kept only when the line says it is used; otherwise it is stored
                     // as null.
                     if (line.UsePrice)
-                        iConf.Price = line.Price;
+                        rowConfirmation.Price = line.Price;
                     else
-                        iConf.Price = null;
+                        rowConfirmation.Price = null;
 
-                    confirmation.Confirmations.Add(iConf);
+                    confirmation.Confirmations.Add(rowConfirmation);
                 }
 
             return confirmation;
@@ -477,12 +477,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
         /// Updates the header only, not its rows; returns true when at least one stored record
         /// changed. Nothing here catches exceptions.
         /// </summary>
-        public bool UpdateInventory(Inventory order)
+        public bool UpdateInventory(Inventory inventory)
         {
-            var updatedRows = inventoryRepository.Update(order);
+            var updatedRows = inventoryRepository.Update(inventory);
 
             logger.LogInformation(
-                $"Updated inventory for with internal id '{order.Id}' and delivery date '{order.DeliveryDate}'");
+                $"Updated inventory for with internal id '{inventory.Id}' and delivery date '{inventory.DeliveryDate}'");
 
             return updatedRows != 0;
         }

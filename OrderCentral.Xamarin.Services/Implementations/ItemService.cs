@@ -135,13 +135,13 @@ namespace OrderCentral.Xamarin.Services.Implementations
 		{
             int maxItems = 200;
             // Filtering comes before Take, so expired items do not use up the 200-item cap.
-            var items = extendedItemRepository.SearchItems(text).Where(item => IsItemDateValid(item)).Select(item => item).Take(maxItems).ToList();
+            var items = extendedItemRepository.SearchItems(text).Where(item => IsItemDateValid(item)).Take(maxItems).ToList();
             if (items.Count != maxItems)
             {
                 // Fills only the remaining quota. For example, 150 first-pass hits allow at most
                 // 50 more. AddRange does not remove items that appear in both searches.
-                var itemIds = extendedItemRepository.SearchDistinctItemIdsById(text).Where(item => IsItemDateValid(item)).Take(maxItems - items.Count).ToList();
-                items.AddRange(itemIds);
+                var itemsById = extendedItemRepository.SearchDistinctItemIdsById(text).Where(item => IsItemDateValid(item)).Take(maxItems - items.Count).ToList();
+                items.AddRange(itemsById);
             }
 
             return items;

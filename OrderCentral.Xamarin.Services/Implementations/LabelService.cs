@@ -336,11 +336,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
 			{
 				// Unlike the active lists, sent orders are not sorted.
 				var orders = labelRepository.All().Where(l => l.Status == OrderStatus.Sent).ToList();
-				foreach (var orderItem in orders)
+				foreach (var labelOrder in orders)
 				{
-					orderItem.Rows = new List<IBaseRow>(labelRowRepository.All().Where(r => r.LabelOrderId == orderItem.Id).OrderByDescending(a => a.Id));
+					labelOrder.Rows = new List<IBaseRow>(labelRowRepository.All().Where(r => r.LabelOrderId == labelOrder.Id).OrderByDescending(a => a.Id));
 
-					FillLabelWithItems(orderItem);
+					FillLabelWithItems(labelOrder);
 				}
 
 				return orders;
@@ -409,7 +409,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
 		/// </summary>
 		private LabelOrderConfirmation MapConfirmationResponse(RegisterLabelResponse response)
 		{
-			var orderConfirmation = new LabelOrderConfirmation()
+			var labelOrderConfirmation = new LabelOrderConfirmation()
 			{
 				Error = response.Error,
 				Message = response.ErrorMessage ?? response.ResponseSummary,
@@ -420,7 +420,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
 			{
 				foreach (var line in response.Lines)
 				{
-					var orderRowConfirmation = new LabelRowConfirmation()
+					var labelRowConfirmation = new LabelRowConfirmation()
 					{
 						ItemId = line.ItemId,
 						Status = line.Status.ConvertFrom(),
@@ -429,11 +429,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
 						Quantity = line.Quantity
 					};
 
-					orderConfirmation.LabelConfirmations.Add(orderRowConfirmation);
+					labelOrderConfirmation.LabelConfirmations.Add(labelRowConfirmation);
 				}
 			}
 
-			return orderConfirmation;
+			return labelOrderConfirmation;
 		}
 
 		/// <summary>

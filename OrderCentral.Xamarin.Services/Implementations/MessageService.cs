@@ -183,12 +183,12 @@ namespace OrderCentral.Xamarin.Services.Implementations
         /// </summary>
         private void ClearOutdatedDeliveries()
         {
-            List<string> deliveryMessages = deliveryMessageService.GetMessagesWithOutdatedDeliveries();
+            List<string> outdatedMessageIds = deliveryMessageService.GetMessagesWithOutdatedDeliveries();
             List<Message> messagesToClear = new List<Message>();
 
-            foreach (string message in deliveryMessages)
+            foreach (string messageId in outdatedMessageIds)
             {
-                Message messageToClear = messageRepository.All().Where(m => m.MessageId == message).FirstOrDefault();
+                Message messageToClear = messageRepository.All().Where(m => m.MessageId == messageId).FirstOrDefault();
                 if ((messageToClear != null) && (messageToClear.Type == MessageType.Delivery))
                 {
                     messagesToClear.Add(messageToClear);

@@ -31,7 +31,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 // The repository's return value is wrapped as an Inserted result; an exception
                 // becomes an error result carrying its message.
                 return new RepositoryResult<int>(moduleRepository.InsertAll(modules),
-                    DataAccess.Abstractions.UpsertAction.Inserted);
+                    UpsertAction.Inserted);
             }
             catch (Exception e)
             {
@@ -84,19 +84,19 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 {
                     // Ids are matched exactly and case-sensitively, so an unknown or differently
                     // cased id adds no role.
-                    case "order":
+                    case ModuleType.Order:
                         userRoles |= UserRoles.Order;
                         break;
-                    case "label":
+                    case ModuleType.Labels:
                         userRoles |= UserRoles.Label;
                         break;
-                    case "inventory":
+                    case ModuleType.Inventory:
                         userRoles |= UserRoles.Inventory;
                         break;
-                    case "DeliveryMessages":
+                    case ModuleType.Deliveries:
                         userRoles |= UserRoles.Deliveries;
                         break;
-                    case "Messages":
+                    case ModuleType.Messages:
                         userRoles |= UserRoles.Messages;
                         break;
                 }

@@ -419,9 +419,9 @@ namespace OrderCentral.Xamarin.Services.Implementations
             }
         }
 
-        private void FillOrderConfirmationWithItems(OrderConfirmation order)
+        private void FillOrderConfirmationWithItems(OrderConfirmation confirmation)
         {
-            foreach (var row in order.Rows)
+            foreach (var row in confirmation.Rows)
             {
                 Item item = itemService.Get(row.ItemId);
                 if (item == null)
@@ -495,7 +495,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
         /// Returns stored confirmations with rows, newest ConfirmedOnUtc first, each row linked to
         /// its item or a placeholder.
         /// </summary>
-        public IList<OrderCentral.Xamarin.Domain.Models.Order.OrderConfirmation> GetHistory()
+        public IList<OrderConfirmation> GetHistory()
         {
             try
             {
@@ -576,7 +576,6 @@ namespace OrderCentral.Xamarin.Services.Implementations
             copy.Quantity = toCopy.Quantity;
             copy.SupplierId = toCopy.SupplierId;
             copy.Updated = toCopy.Updated;
-            copy.Created = toCopy.Created;
             return copy;
         }
 

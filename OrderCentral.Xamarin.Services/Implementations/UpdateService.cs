@@ -43,11 +43,11 @@ namespace OrderCentral.Xamarin.Services.Implementations
         private readonly IOrderConfirmationRepository _orderConfirmationRepository;
         private readonly IInventoryConfirmationRepository _inventoryConfirmationRepository;
         private readonly IOrderTemplateService _orderTemplateService;
+        private readonly ILogger _logger = LogManager.ForContext<UpdateService>();
         /// <summary>
         /// Set to true only while UpdateModulesBackgroundTask is awaiting UpdateModules, so that
         /// overlapping background calls are skipped.
         /// </summary>
-        private readonly ILogger _logger = LogManager.ForContext<UpdateService>();
         private bool _isUpdateRunning;
 
         /// <summary>
@@ -526,18 +526,18 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 // earlier true value unchanged.
                 foreach (var module in getModulesResult.Result)
                 {
-                    if (module.Id == "favorites" && module.Active)
+                    if (module.Id == ModuleType.Favorites && module.Active)
                     {
                         _settingsService.FavoritesEnabled = true;
                     }
-                    if (module.Id == "DeliveryMessages" && module.Active)
+                    if (module.Id == ModuleType.Deliveries && module.Active)
                     {
                         _settingsService.MessagesEnabled = true;
                     }
                 }
 
-                // InsertAll's result is read synchronously through Result, which blocks this call
-                // until the insert completes.
+                // InsertAll returns a repository result, whose Result is the number of modules
+                // inserted.
                 return new ServiceResult<int>(_moduleService.InsertAll(getModulesResult.Result).Result);
             }
             catch (Exception ex)
@@ -587,7 +587,7 @@ namespace OrderCentral.Xamarin.Services.Implementations
                 var totalClosedOrders = result.Result.Orders?.Count ?? 0;
                 _logger.LogInformation($"Update order history fetched {totalClosedOrders} closed orders");
 
-                return new ServiceResult<int>(totalClosedOrders); ;
+                return new ServiceResult<int>(totalClosedOrders);
             }
             catch (Exception ex)
             {
@@ -691,10 +691,10 @@ namespace OrderCentral.Xamarin.Services.Implementations
                     _inventoryConfirmationRepository.InsertWithRows(inventoryConfirmation);
                 }
 
-                var totalClosedOrders = result.Result.Inventories?.Count ?? 0;
-                _logger.LogInformation($"Update inventory history fetched {totalClosedOrders} closed inventories");
+                var totalClosedInventories = result.Result.Inventories?.Count ?? 0;
+                _logger.LogInformation($"Update inventory history fetched {totalClosedInventories} closed inventories");
 
-                return new ServiceResult<int>(totalClosedOrders); ;
+                return new ServiceResult<int>(totalClosedInventories);
             }
             catch (Exception ex)
             {
