@@ -124,11 +124,11 @@ namespace OrderCentral.Xamarin.BusinessLogic
             }
 
             // convert quantity to string and check the numbers
-            var t = _currentItem.Quantity.ToString("#.###");
+            var text = _currentItem.Quantity.ToString("#.###");
             var foundDuplicates = false;
-            for (var i = 0; i < t.Length - 1; i++)
+            for (var i = 0; i < text.Length - 1; i++)
             {
-                if (t[i] == t[i + 1])
+                if (text[i] == text[i + 1])
                 {
                     foundDuplicates = true;
                 }
@@ -147,37 +147,37 @@ namespace OrderCentral.Xamarin.BusinessLogic
             }
 
             // check the stuff for double taps on the price in case of labeling or inventory
-            t = null;
-            // Order rows match neither type, so t stays null and the method returns true below
+            text = null;
+            // Order rows match neither type, so text stays null and the method returns true below
             // without a price check.
             if (_currentItem is LabelRow labelRow)
             {
                 // A null price becomes an empty string, which also skips the check. A price of
                 // 2.55 formats as "2.55", and its "55" triggers the prompt.
                 if (labelRow.Price.HasValue)
-                    t = labelRow.Price.Value.ToString("#.##");
+                    text = labelRow.Price.Value.ToString("#.##");
                 else
-                    t = "";
+                    text = "";
             }
             else if (_currentItem is InventoryRow inventoryRow)
             {
                 if (inventoryRow.Price.HasValue)
-                    t = inventoryRow.Price.Value.ToString("#.##");
+                    text = inventoryRow.Price.Value.ToString("#.##");
                 else
-                    t = "";
+                    text = "";
             }
 
 
-            if (string.IsNullOrEmpty(t))
+            if (string.IsNullOrEmpty(text))
             {
                 // empty means price is not specified.. so dont warn
                 return true;
             }
 
             foundDuplicates = false;
-            for (var i = 0; i < t.Length - 1; i++)
+            for (var i = 0; i < text.Length - 1; i++)
             {
-                if (t[i] == t[i + 1])
+                if (text[i] == text[i + 1])
                 {
                     foundDuplicates = true;
                 }
@@ -326,9 +326,7 @@ namespace OrderCentral.Xamarin.BusinessLogic
         /// </summary>
         protected void IncreaseQuantity(double increaseBy)
         {
-            var q = _currentItem.Quantity;
-
-            _currentItem.Quantity = q + increaseBy;
+            _currentItem.Quantity += increaseBy;
         }
 
         /// <summary>

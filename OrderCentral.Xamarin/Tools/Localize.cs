@@ -22,9 +22,9 @@ namespace OrderCentral.Xamarin.Tools
 
         public static string GetString(string key, string comment)
         {
-            var ret = new ResourceManager("OrderCentral.Xamarin.Resources.Localization", typeof(Localize).GetTypeInfo().Assembly);
+            var resourceManager = new ResourceManager("OrderCentral.Xamarin.Resources.Localization", typeof(Localize).GetTypeInfo().Assembly);
 
-            return ret.GetString(key, ci);
+            return resourceManager.GetString(key, ci);
         }
     }
 }

@@ -33,11 +33,11 @@ namespace OrderCentral.Xamarin.ViewModels
         /// Quantity and the show-quantity flag are stored directly, so no change events are raised
         /// for them. showQuantity decides whether NumberOfItems shows a number at all.
         /// </summary>
-        public InventoryLabelListItemViewModel(string name, string imagePath, double quanity, IBaseRow parentItem, string barcode, bool showQuantity)
+        public InventoryLabelListItemViewModel(string name, string imagePath, double quantity, IBaseRow parentItem, string barcode, bool showQuantity)
         {
             Name = name;
             ImagePath = imagePath;
-            _quantity = quanity;
+            _quantity = quantity;
             ParentItem = parentItem;
             Barcode = barcode;
             _showQuantity = showQuantity;

@@ -61,7 +61,7 @@ namespace OrderCentral.Xamarin.ViewModels
             }
 
             var messageListItems = new ObservableCollection<MessageListItem>();
-            var e = CultureInfo.CurrentCulture;
+            var ci = CultureInfo.CurrentCulture;
             foreach (var item in messages)
             {
                 // Unread messages get a bold font and read ones a normal font. The date is the
@@ -74,7 +74,7 @@ namespace OrderCentral.Xamarin.ViewModels
                     Text = item.Text,
                     Status = item.Status == MessageStatus.Unread ? FontAttributes.Bold : FontAttributes.None,
                     SubType = SubTypeFromType(item.Type, item.SubType),
-                    Date = item.AvailableFromUtc.LocalDateTime.Date.ToString("yyyy-MM-dd", e)
+                    Date = item.AvailableFromUtc.LocalDateTime.Date.ToString("yyyy-MM-dd", ci)
                 });
             }
 

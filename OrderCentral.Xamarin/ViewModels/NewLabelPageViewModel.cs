@@ -98,12 +98,12 @@ namespace OrderCentral.Xamarin.ViewModels
                         rowDescription = row.Item.Id;
                     }
 
-                    var rowNro = row.Item.Id;
+                    var barcode = row.Item.Id;
 
                     // The image is the images base path followed by the ItemId when item images
                     // are enabled, and empty otherwise.
                     var image = !_settingsService.UseItemImages ? string.Empty : _settingsService.ImagesBasePath + row.Item.ItemId;
-                    IItemListItem workListItem = new InventoryLabelListItemViewModel(rowDescription, image, row.Quantity, row, rowNro, _settingsService.IsLabelQuantityVisible);
+                    IItemListItem workListItem = new InventoryLabelListItemViewModel(rowDescription, image, row.Quantity, row, barcode, _settingsService.IsLabelQuantityVisible);
                     itemList.Add(workListItem);
                 }
 

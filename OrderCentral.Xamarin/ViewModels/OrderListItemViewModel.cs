@@ -23,12 +23,12 @@ namespace OrderCentral.Xamarin.ViewModels
         public OrderListItemViewModel()
         {
         }
-        public OrderListItemViewModel(string name, string imagePath, int quanity, IBaseRow parentItem, string barcode)
+        public OrderListItemViewModel(string name, string imagePath, int quantity, IBaseRow parentItem, string barcode)
         {
             Name = name;
             ImagePath = imagePath;
             // Sets the field directly, so building the view model never writes to the parent row.
-            _quantity = quanity;
+            _quantity = quantity;
             ParentItem = parentItem;
             Barcode = barcode;
         }
@@ -91,9 +91,9 @@ namespace OrderCentral.Xamarin.ViewModels
                 // example, "3" sets the row's Quantity to 3.0.
                 try
                 {
-                    Int32 value2 = Int32.Parse(value);
-                    _quantity = value2;
-                    ((OrderRow)_parentItem).Quantity = (Double)value2;
+                    int quantity = Int32.Parse(value);
+                    _quantity = quantity;
+                    ((OrderRow)_parentItem).Quantity = quantity;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("StrQuantity"));

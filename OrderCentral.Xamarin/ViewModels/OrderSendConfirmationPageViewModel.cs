@@ -951,18 +951,18 @@ namespace OrderCentral.Xamarin.ViewModels
         /// </summary>
         private int GetWarningOrFailedRows(IList<OrderRowConfirmation> rows)
         {
-            int reuslt = 0;
+            int result = 0;
             // A null row list counts no rows, as the ordered count does.
             if (rows == null)
-                return reuslt;
+                return result;
             foreach (OrderRowConfirmation row in rows)
             {
                 if (row.Error)
                 {
-                    reuslt++;
+                    result++;
                 }
             }
-            return reuslt;
+            return result;
         }
 
         /// <summary>

@@ -620,18 +620,18 @@ namespace OrderCentral.Xamarin.ViewModels
                 return;
             }
 
-            bool doubleTaped = false;
+            bool doubleTapped = false;
             // Flags any two equal adjacent characters, for example 100 or 1.22. A single character
             // is never checked.
             for (int i = 0; i < val.Length - 1; i++)
             {
                 if (val[i] == val[i + 1])
                 {
-                    doubleTaped = true;
+                    doubleTapped = true;
                 }
             }
 
-            if (doubleTaped)
+            if (doubleTapped)
             {
                 // Answering No asks for focus back on the quantity entry. Answering Yes keeps the
                 // value as it is.

@@ -47,8 +47,8 @@ namespace OrderCentral.Xamarin.Views
             });
 
             // The detail panel has its own binding context, so it gets its own lifecycle call.
-            if (DeliveryDetail.BindingContext is ViewModelBase viewModelBase1)
-                viewModelBase1.OnPageAppearing();
+            if (DeliveryDetail.BindingContext is ViewModelBase detailViewModel)
+                detailViewModel.OnPageAppearing();
         }
 
         protected override void OnDisappearing()
@@ -58,8 +58,8 @@ namespace OrderCentral.Xamarin.Views
             if (BindingContext is ViewModelBase viewModelBase)
                 viewModelBase.OnPageDisappearing();
 
-            if (DeliveryDetail.BindingContext is ViewModelBase viewModelBase1)
-                viewModelBase1.OnPageDisappearing();
+            if (DeliveryDetail.BindingContext is ViewModelBase detailViewModel)
+                detailViewModel.OnPageDisappearing();
 
             // Without this, the handlers would keep animating a page that is no longer shown.
             MessagingCenter.Unsubscribe<object>(this, "ShowProductDetailDialog");

@@ -17,11 +17,11 @@ namespace OrderCentral.Xamarin.Views
 {
 	public partial class ItemListContentView : ContentView
 	{
-		private sealed partial class ag
+		private sealed partial class LabelAndInventoryItemTemplate
 		{
 			private readonly object[] parentValues;
 
-			public ag(params object[] parentValues)
+			public LabelAndInventoryItemTemplate(params object[] parentValues)
 			{
 				this.parentValues = parentValues;
 			}

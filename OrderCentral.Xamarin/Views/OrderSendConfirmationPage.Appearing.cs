@@ -12,7 +12,7 @@ namespace OrderCentral.Xamarin.Views
     public partial class OrderSendConfirmationPage
         : ContentPage
     {
-        private OrderSendConfirmationPageViewModel cOrderSendConfirmationPageViewModel;
+        private OrderSendConfirmationPageViewModel viewModel;
 
         protected override void OnAppearing()
         {
@@ -20,7 +20,7 @@ namespace OrderCentral.Xamarin.Views
 
             // The as cast leaves the field null when the binding context is not this view model
             // type.
-            this.cOrderSendConfirmationPageViewModel = this.BindingContext as OrderSendConfirmationPageViewModel;
+            this.viewModel = this.BindingContext as OrderSendConfirmationPageViewModel;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace OrderCentral.Xamarin.Views
         private ListView ItemsList;
         private ProductDetailContentPage ProductDetail;
 
-        private object CreateLabelAndInventoryItemCell() => new ag(this).LoadDataTemplate();
+        private object CreateLabelAndInventoryItemCell() => new LabelAndInventoryItemTemplate(this).LoadDataTemplate();
 
         private void InitializeComponent()
         {

@@ -16,11 +16,11 @@ namespace OrderCentral.Xamarin.Views
 {
 	public partial class BarcodeScannerPage : ContentPage
 	{
-		private sealed partial class aa
+		private sealed partial class ItemWithPriceTemplate
 		{
 			private readonly object[] parentValues;
 
-			public aa(params object[] parentValues)
+			public ItemWithPriceTemplate(params object[] parentValues)
 			{
 				this.parentValues = parentValues;
 			}
