@@ -41,7 +41,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 if (value != null)
                 {
                     _selectedItem = value;
-                    if (_TabType != 1)
+                    if (_TabType != ConstantDefinitions.TabTypeSent)
                         MessagingCenter.Send<object, OrderLabelInventoryTitleListItem>(this, "OrderLabelInventorySelected", _selectedItem);
                     else
                         RaisePropertyChanged(() => SelectedItem);
@@ -123,7 +123,7 @@ namespace OrderCentral.Xamarin.ViewModels
             else if (order.Parent is Domain.Models.Order.Order)
                 _orderService.DeleteOrder(order.Parent as Domain.Models.Order.Order);
 
-            if (_TabType == 2)
+            if (_TabType == ConstantDefinitions.TabTypeOngoing)
                 MessagingCenter.Send<object, int>(this, "SetGenericTabPageVMTypeSetDone", _TabType);
         }
 

@@ -84,7 +84,7 @@ namespace OrderCentral.Xamarin.ViewModels
         /// </summary>
         void SetupList()
         {
-            if (_VisibleTabType == 2)
+            if (_VisibleTabType == ConstantDefinitions.TabTypeOngoing)
             {
                 var orders = _inventoryService.GetAllActiveInventories();
 

@@ -51,7 +51,7 @@ namespace OrderCentral.Xamarin.ViewModels
         void SetupList()
         {
             IList<Message> messages;
-            if (_VisibleTabType == 1)
+            if (_VisibleTabType == ConstantDefinitions.TabTypeAllMessages)
             {
                 messages = _messageService.GetAllMessages();
             }

@@ -88,7 +88,7 @@ namespace OrderCentral.Xamarin.ViewModels
         private void SetupList()
         {
             // Only tab type 2 produces a list; other values send nothing.
-            if (_VisibleTabType == 2)
+            if (_VisibleTabType == ConstantDefinitions.TabTypeOngoing)
             {
                 IList<Order> activeOrders = _orderService.GetAllActiveOrders();
                 ObservableCollection<OrderLabelInventoryTitleListItem> newItems = new ObservableCollection<OrderLabelInventoryTitleListItem>();

@@ -36,7 +36,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 if (value != null)
                 {
                     _selectedItem = value;
-                    if (_TabType != 1)
+                    if (_TabType != ConstantDefinitions.TabTypeSent)
                     {
                         MessagingCenter.Send<object, OrderLabelInventoryTitleListItem>(this, "OrderLabelInventorySelected", _selectedItem);
                     }
@@ -108,7 +108,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 _orderService.DeleteOrder(castedItem.Parent as Order);
             }
 
-            if (_TabType == 2)
+            if (_TabType == ConstantDefinitions.TabTypeOngoing)
             {
                 //force recalculation of list
                 MessagingCenter.Send<object, int>(this, "SetGenericTabPageVMTypeSetDone", _TabType);

@@ -3,6 +3,7 @@
  * each appearance it also maps the page's AutomationId to a tab type number and broadcasts it
  * through MessagingCenter.
  */
+using OrderCentral.Xamarin.Tools;
 using OrderCentral.Xamarin.ViewModels.Base;
 using System;
 using Xamarin.Forms;
@@ -35,11 +36,11 @@ namespace OrderCentral.Xamarin.Views
 
             // For example, "4" gives 2, "5" gives 1 and "6" gives 3.
             if (this.AutomationId == "4")
-                TabType = 2;
+                TabType = ConstantDefinitions.TabTypeOngoing;
             else if (this.AutomationId == "5")
-                TabType = 1;
+                TabType = ConstantDefinitions.TabTypeSent;
             else if (this.AutomationId == "6")
-                TabType = 3;
+                TabType = ConstantDefinitions.TabTypeFavorites;
 
             // Sent on every appearance, after OnPageAppearing, with this page as sender.
             MessagingCenter.Send<Object, int>(this, "SetGenericTabPageVMType", TabType);

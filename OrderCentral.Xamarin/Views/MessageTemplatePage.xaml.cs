@@ -4,6 +4,7 @@
  * view models, derives a tab type from AutomationId and broadcasts it; on disappearing it notifies
  * both again and unsubscribes.
  */
+using OrderCentral.Xamarin.Tools;
 using OrderCentral.Xamarin.ViewModels.Base;
 using System;
 using Xamarin.Forms;
@@ -30,10 +31,10 @@ namespace OrderCentral.Xamarin.Views
             (BindingContext as ViewModelBase)?.OnPageAppearing();
 
             if (AutomationId == "1")
-                TabType = 1;
+                TabType = ConstantDefinitions.TabTypeAllMessages;
 
             else if (AutomationId == "2")
-                TabType = 2;
+                TabType = ConstantDefinitions.TabTypeOtherMessages;
 
             MessagingCenter.Send<object, int>(this, "SetGenericTabPageVMType", TabType);
 
