@@ -15,6 +15,7 @@ using OrderCentral.Xamarin.Interfaces;
 using OrderCentral.Xamarin.Resources;
 using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.Services.DialogService;
+using OrderCentral.Xamarin.Tools;
 using OrderCentral.Xamarin.ViewModels;
 using Xamarin.Essentials;
 
@@ -167,13 +168,13 @@ namespace OrderCentral.Xamarin.BusinessLogic
             if (!_settingsService.ShouldWarnOnBigInventory)
                 return true;
 
-            if (_currentItem.Quantity >= 10000)
+            if (_currentItem.Quantity >= ConstantDefinitions.WarnOnBigInventory)
             {
                 await _dialogService.ShowAlertAsync(Localization.WarnBigInventoryText, Localization.Warning, Localization.OK);
                 return false;
             }
 
-            if (((InventoryRow)_currentItem).Price >= 10000)
+            if (((InventoryRow)_currentItem).Price >= ConstantDefinitions.WarnOnBigPrice)
             {
                 await _dialogService.ShowAlertAsync(Localization.WarnBigPriceText, Localization.Warning, Localization.OK);
                 return false;

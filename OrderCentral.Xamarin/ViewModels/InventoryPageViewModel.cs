@@ -17,6 +17,7 @@ using OrderCentral.Xamarin.Domain.Models.Inventory;
 using OrderCentral.Xamarin.Interfaces;
 using OrderCentral.Xamarin.BusinessLogic;
 using OrderCentral.Xamarin.Resources;
+using OrderCentral.Xamarin.Tools;
 using OrderCentral.Xamarin.ViewModels.BaseListOfItems;
 
 namespace OrderCentral.Xamarin.ViewModels
@@ -214,12 +215,12 @@ namespace OrderCentral.Xamarin.ViewModels
             if (!_settingsService.ShouldWarnOnBigInventory)
                 return true;
 
-            if (_temporaryNewQuantity >= 10000)
+            if (_temporaryNewQuantity >= ConstantDefinitions.WarnOnBigInventory)
             {
                 await DialogService.ShowAlertAsync(Localization.WarnBigInventoryText, Localization.Warning, Localization.OK);
                 return false;
             }
-            else if(_temporaryNewPrice >= 10000)
+            else if(_temporaryNewPrice >= ConstantDefinitions.WarnOnBigPrice)
             {
                 await DialogService.ShowAlertAsync(Localization.WarnBigPriceText, Localization.Warning, Localization.OK);
                 return false;
