@@ -75,7 +75,7 @@ namespace OrderCentral.Xamarin
         {
             var logger = ViewModelLocator.Resolve<ILoggerProvider>();
 
-            LogManager.LogProvider = (ILoggerProvider)logger;
+            LogManager.LogProvider = logger;
         }
 
         protected override void OnStart()

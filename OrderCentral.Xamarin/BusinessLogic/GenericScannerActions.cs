@@ -17,6 +17,7 @@ using OrderCentral.Xamarin.Interfaces;
 using OrderCentral.Xamarin.Resources;
 using OrderCentral.Xamarin.Services.Abstractions;
 using OrderCentral.Xamarin.Services.DialogService;
+using OrderCentral.Xamarin.Tools;
 using Xamarin.Forms;
 
 namespace OrderCentral.Xamarin.BusinessLogic
@@ -91,7 +92,7 @@ namespace OrderCentral.Xamarin.BusinessLogic
         protected virtual async Task<bool> WarnOnBigQuantity()
         {
             // if quantity is small just return true
-            if (_currentItem.Quantity < 99)
+            if (_currentItem.Quantity < ConstantDefinitions.WarnOnQuantity)
                 return true;
 
             // if quantity is big but settings are don't care, just return true

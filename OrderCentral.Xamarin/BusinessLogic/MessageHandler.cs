@@ -15,32 +15,32 @@ namespace OrderCentral.Xamarin.BusinessLogic
     public class MessageHandler : IMessageHandler
     {
         // Timer constants are in milliseconds
-        private const int SCAN_TIMER_INTERVAL = 5 * 60 * 1000;
+        private const int PULL_TIMER_INTERVAL = 5 * 60 * 1000;
 
         /// <summary>
         /// Given the 300000 ms (5 × 60 × 1000) interval in the constructor. Elapsed is raised on a
         /// thread-pool thread.
         /// </summary>
-        Timer _scanTimer = new System.Timers.Timer();
+        Timer _pullTimer = new System.Timers.Timer();
 
         public MessageHandler()
         {
             Initialize();
 
             // Adjust the value in milliseconds.
-            _scanTimer.Interval = SCAN_TIMER_INTERVAL;
+            _pullTimer.Interval = PULL_TIMER_INTERVAL;
 
             // Stopping before sending prevents a second request while the pull is still running.
-            _scanTimer.Elapsed += (source, e) =>
+            _pullTimer.Elapsed += (source, e) =>
             {
-                CancelScannerTimer();
+                CancelPullTimer();
 
                 // Let the one pulling know that the time has elapsed, 
                 // only here will the message pulling be initiated
                 MessagingCenter.Send<object>(this, "PullMessages");
             };
 
-            _scanTimer.Start();
+            _pullTimer.Start();
         }
 
         /// <summary>
@@ -50,41 +50,41 @@ namespace OrderCentral.Xamarin.BusinessLogic
         {
             DeInitialize();
 
-            // Set up the MessangingCenter subscriptions
-            SubscribeToScannerMessages();
+            // Set up the MessagingCenter subscriptions
+            SubscribeToPullMessages();
         }
 
         public void DeInitialize()
         {
-            // Remove the MessangingCenter subscriptions
-            UnsubscribeFromScannerMessages();
+            // Remove the MessagingCenter subscriptions
+            UnsubscribeFromPullMessages();
         }
 
-        private void SubscribeToScannerMessages()
+        private void SubscribeToPullMessages()
         {
             // MessagingCenter
             MessagingCenter.Subscribe<object>(this, "PullMessagesStarted", (sender) =>
             {
-                CancelScannerTimer();
+                CancelPullTimer();
             });
 
             MessagingCenter.Subscribe<object>(this, "MessagesPulled", (sender) =>
             {
-                _scanTimer.Start();
+                _pullTimer.Start();
             });
         }
 
-        private void UnsubscribeFromScannerMessages()
+        private void UnsubscribeFromPullMessages()
         {
             // MessagingCenter
             MessagingCenter.Unsubscribe<object>(this, "PullMessagesStarted");
             MessagingCenter.Unsubscribe<object>(this, "MessagesPulled");
         }
 
-        private void CancelScannerTimer()
+        private void CancelPullTimer()
         {
-            _scanTimer.Enabled = false;
-            _scanTimer.Stop();
+            _pullTimer.Enabled = false;
+            _pullTimer.Stop();
         }
     }
 }

@@ -33,7 +33,6 @@ namespace OrderCentral.Xamarin.BusinessLogic
         public override void OnBarcodeRecognized(string barcode)
         {
             var item = _itemService.Get(barcode);
-            long.TryParse(barcode, out _);
             var quantity = 1;
             
             // A barcode with no matching item still yields a row: a NonExistingItem whose Id and
@@ -57,8 +56,6 @@ namespace OrderCentral.Xamarin.BusinessLogic
                 ItemId = item.Id,
                 Quantity = quantity
             };
-
-            _currentItem.IsUpdatingQty = false;
 
             // Subscribers to "SearchScanItemSelected" receive the row before navigation starts.
             // The cast holds because _currentItem was just set to a SearchRow.

@@ -122,8 +122,7 @@ namespace OrderCentral.Xamarin.ViewModels {
                     // Carriers with an empty or null type are left out of the counts.
                     if (!string.IsNullOrEmpty(loadCarrier.CarrierType)) {
                         if (carrierTypes.ContainsKey(loadCarrier.CarrierType)) {
-                            var key = loadCarrier.CarrierType;
-                            carrierTypes[key]++;
+                            carrierTypes[loadCarrier.CarrierType]++;
                         } else {
                             carrierTypes[loadCarrier.CarrierType] = 1;
                         }

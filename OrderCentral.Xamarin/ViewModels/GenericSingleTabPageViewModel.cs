@@ -114,14 +114,14 @@ namespace OrderCentral.Xamarin.ViewModels
             if (!confirm)
                 return;
 
-            var order = item as OrderLabelInventoryTitleListItem;
-            if (order == null)
+            var titleItem = item as OrderLabelInventoryTitleListItem;
+            if (titleItem == null)
                 return;
 
-            if (order.Parent is Domain.Models.Inventory.Inventory)
-                _inventoryService.DeleteInventory(order.Parent as Domain.Models.Inventory.Inventory);
-            else if (order.Parent is Domain.Models.Order.Order)
-                _orderService.DeleteOrder(order.Parent as Domain.Models.Order.Order);
+            if (titleItem.Parent is Domain.Models.Inventory.Inventory)
+                _inventoryService.DeleteInventory(titleItem.Parent as Domain.Models.Inventory.Inventory);
+            else if (titleItem.Parent is Domain.Models.Order.Order)
+                _orderService.DeleteOrder(titleItem.Parent as Domain.Models.Order.Order);
 
             if (_TabType == ConstantDefinitions.TabTypeOngoing)
                 MessagingCenter.Send<object, int>(this, "SetGenericTabPageVMTypeSetDone", _TabType);

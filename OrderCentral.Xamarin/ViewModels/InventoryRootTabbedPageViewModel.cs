@@ -86,20 +86,20 @@ namespace OrderCentral.Xamarin.ViewModels
         {
             if (_VisibleTabType == ConstantDefinitions.TabTypeOngoing)
             {
-                var orders = _inventoryService.GetAllActiveInventories();
+                var inventories = _inventoryService.GetAllActiveInventories();
 
                 ObservableCollection<OrderLabelInventoryTitleListItem> listItems = new ObservableCollection<OrderLabelInventoryTitleListItem>();
 
                 var culture = CultureInfo.CurrentCulture;
-                foreach (Inventory order in orders)
+                foreach (Inventory inventory in inventories)
                 {
                     string deliveryDateOrName;
-                    if(string.IsNullOrEmpty(order.Name))
-                        deliveryDateOrName = order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd",culture);
+                    if(string.IsNullOrEmpty(inventory.Name))
+                        deliveryDateOrName = inventory.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd",culture);
                     else
-                        deliveryDateOrName = order.Name;
+                        deliveryDateOrName = inventory.Name;
                     
-                    listItems.Add(new OrderLabelInventoryTitleListItem { Title = deliveryDateOrName, NumberOfRows = order.Rows.Count, Parent = order });
+                    listItems.Add(new OrderLabelInventoryTitleListItem { Title = deliveryDateOrName, NumberOfRows = inventory.Rows.Count, Parent = inventory });
                 }
                 OrderLabelInventoryListTitleContainer container = new OrderLabelInventoryListTitleContainer { Items = listItems, TabType = _VisibleTabType };
                 MessagingCenter.Send<object, OrderLabelInventoryListTitleContainer>(this, "OrderLabelTitleSet", container);

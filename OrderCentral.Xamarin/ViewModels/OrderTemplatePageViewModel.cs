@@ -118,17 +118,17 @@ namespace OrderCentral.Xamarin.ViewModels
 
         private void UpdateItemsList()
         {
-            var orders = _templateService.GetAllWithRows();
+            var templates = _templateService.GetAllWithRows();
 
             ObservableCollection<TemplateListItem> itemList = new ObservableCollection<TemplateListItem>();
 
-            foreach (OrderTemplate t in orders)
+            foreach (OrderTemplate template in templates)
             {
                 itemList.Add(new TemplateListItem()
                 {
-                    Title = t.Name,
-                    NumberOfRows = t.Rows != null ? t.Rows.Count : 0,
-                    Parent = t
+                    Title = template.Name,
+                    NumberOfRows = template.Rows != null ? template.Rows.Count : 0,
+                    Parent = template
                 });
             }
 

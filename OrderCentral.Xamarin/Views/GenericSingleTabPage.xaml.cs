@@ -28,10 +28,10 @@ namespace OrderCentral.Xamarin.Views
         {
             base.OnAppearing();
             // A binding context of any other type gives null here, so the notification is skipped.
-            var data = BindingContext as ViewModelBase;
-            if (data != null)
+            var viewModel = BindingContext as ViewModelBase;
+            if (viewModel != null)
             {
-                data.OnPageAppearing();
+                viewModel.OnPageAppearing();
             }
 
             // For example, "4" gives 2, "5" gives 1 and "6" gives 3.
@@ -49,10 +49,10 @@ namespace OrderCentral.Xamarin.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            var data = BindingContext as ViewModelBase;
-            if (data != null)
+            var viewModel = BindingContext as ViewModelBase;
+            if (viewModel != null)
             {
-                data.OnPageDisappearing();
+                viewModel.OnPageDisappearing();
             }
         }
 

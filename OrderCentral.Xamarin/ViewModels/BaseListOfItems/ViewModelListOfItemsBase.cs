@@ -100,11 +100,11 @@ namespace OrderCentral.Xamarin.ViewModels.BaseListOfItems
             {
                 // Convert.ToInt32 turns null into 0 and throws FormatException for text that is
                 // not a whole number.
-                int temp = Convert.ToInt32(value);
+                int numberOfItems = Convert.ToInt32(value);
 
-                if (_numberOfItems != temp)
+                if (_numberOfItems != numberOfItems)
                 {
-                    _numberOfItems = temp;
+                    _numberOfItems = numberOfItems;
                     RaisePropertyChanged(() => NumberOfItems);
                 }
             }
@@ -253,11 +253,11 @@ namespace OrderCentral.Xamarin.ViewModels.BaseListOfItems
             // 11 gives "11" and prompts, 100 gives "100" and prompts on the two zeros, and 12.5
             // gives "12.5" and passes. The decimal separator follows the current culture; 0
             // formats as an empty string, so the loop does not run.
-            string temp = _temporaryNewQuantity.ToString("#.###");
+            string text = _temporaryNewQuantity.ToString("#.###");
             bool didFind = false;
-            for (int i = 0; i < temp.Length - 1; i++)
+            for (int i = 0; i < text.Length - 1; i++)
             {
-                if (temp[i] == temp[i + 1])
+                if (text[i] == text[i + 1])
                     didFind = true;
             }
             if (didFind == false)
@@ -348,8 +348,8 @@ namespace OrderCentral.Xamarin.ViewModels.BaseListOfItems
             if (_currentOrder is Order)
             {
                 // Compares dates only, so a delivery date of today still passes.
-                DateTime temp = _currentOrder.DeliveryDate.Date;
-                if (temp < DateTime.Now.ToLocalTime().Date) //last days can still be invalid if we're on UTC
+                DateTime deliveryDate = _currentOrder.DeliveryDate.Date;
+                if (deliveryDate < DateTime.Now.ToLocalTime().Date) //last days can still be invalid if we're on UTC
                 {
                     await DialogService.ShowAlertAsync(OrderCentral.Xamarin.Resources.Localization.OrderDeliveryDateInPast, "", OrderCentral.Xamarin.Resources.Localization.OK);
                     return;
