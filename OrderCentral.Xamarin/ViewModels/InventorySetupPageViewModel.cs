@@ -173,9 +173,9 @@ namespace OrderCentral.Xamarin.ViewModels
         }
 
         /// <summary>
-        /// .Result blocks the calling thread until the service task finishes. The setup page is
-        /// removed only after the count page is pushed, so it does not stay beneath it on the
-        /// stack.
+        /// CreateInventory returns a repository result, whose Result is the new count. The setup
+        /// page is removed only after the count page is pushed, so it does not stay beneath it on
+        /// the stack.
         /// </summary>
         private async void ButtonTapped()
         {

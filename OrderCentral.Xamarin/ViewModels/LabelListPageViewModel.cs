@@ -109,14 +109,14 @@ namespace OrderCentral.Xamarin.ViewModels
                 return;
             }
 
-            if (!(item is OrderLabelInventoryTitleListItem i))
+            if (!(item is OrderLabelInventoryTitleListItem titleItem))
             {
                 return;
             }
 
             // The Parent is cast with as, so a Parent that is not a LabelOrder passes null to the
             // service.
-            _labelService.DeleteLabelOrder(i.Parent as LabelOrder);
+            _labelService.DeleteLabelOrder(titleItem.Parent as LabelOrder);
             // Reloads the whole list from the service instead of removing just the one row.
             FillListItems();
         }
@@ -171,8 +171,8 @@ namespace OrderCentral.Xamarin.ViewModels
             if (accepted == false)
                 return;
 
-            // .Result blocks until CreateLabelOrder finishes; only then is the editor opened with
-            // the new order.
+            // CreateLabelOrder returns a repository result, whose Result is the new order the
+            // editor is opened with.
             var result = _labelService.CreateLabelOrder(DateTime.Now);
             await NavigationService.NavigateToAsync<NewLabelPageViewModel>(result.Result, false);
         }

@@ -74,22 +74,22 @@ namespace OrderCentral.Xamarin.ViewModels
             // Any tab type other than 1 or 2 sends no list at all.
             switch (_VisibleTabType)
             {
-                case 2:
+                case ConstantDefinitions.TabTypeOngoing:
                     {
                         var labelings = _labelService.GetAllActiveLabelOrders();
                         ObservableCollection<OrderLabelInventoryTitleListItem> items = new ObservableCollection<OrderLabelInventoryTitleListItem>();
 
                         var ci = System.Globalization.CultureInfo.CurrentCulture;
 
-                        foreach (var order in labelings)
+                        foreach (var labelOrder in labelings)
                         {
                             // The title is the delivery date in local time, formatted as
                             // "yyyy-MM-dd" in the current culture.
                             items.Add(new OrderLabelInventoryTitleListItem()
                             {
-                                Title = order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
-                                NumberOfRows = order.Rows.Count,
-                                Parent = order
+                                Title = labelOrder.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
+                                NumberOfRows = labelOrder.Rows.Count,
+                                Parent = labelOrder
                             });
                         }
 
@@ -101,21 +101,21 @@ namespace OrderCentral.Xamarin.ViewModels
 
                         break;
                     }
-                case 1:
+                case ConstantDefinitions.TabTypeSent:
                     {
-                        var sents = _labelService.GetAllSent();
+                        var sentOrders = _labelService.GetAllSent();
 
                         ObservableCollection<OrderLabelInventoryTitleListItem> items = new ObservableCollection<OrderLabelInventoryTitleListItem>();
 
                         var ci = System.Globalization.CultureInfo.CurrentCulture;
 
-                        foreach (var order in sents)
+                        foreach (var labelOrder in sentOrders)
                         {
                             items.Add(new OrderLabelInventoryTitleListItem()
                             {
-                                Title = order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
-                                NumberOfRows = order.Rows != null ? order.Rows.Count : 0,
-                                Parent = order
+                                Title = labelOrder.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
+                                NumberOfRows = labelOrder.Rows != null ? labelOrder.Rows.Count : 0,
+                                Parent = labelOrder
                             });
                         }
 

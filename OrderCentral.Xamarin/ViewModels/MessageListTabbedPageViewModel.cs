@@ -78,13 +78,13 @@ namespace OrderCentral.Xamarin.ViewModels
                 });
             }
 
-            var containers = new MessageListTitleContainer
+            var container = new MessageListTitleContainer
             {
                 Items = messageListItems,
                 TabType = _VisibleTabType
             };
 
-            MessagingCenter.Send<object, MessageListTitleContainer>(this, "MessageSet", containers);
+            MessagingCenter.Send<object, MessageListTitleContainer>(this, "MessageSet", container);
 
         }
 

@@ -65,10 +65,10 @@ namespace OrderCentral.Xamarin.ViewModels
                 // new-order title, which is also used while no order is loaded.
                 if (_currentOrder != null)
                 {
-                    Order o = _currentOrder as Order;
-                    if (!string.IsNullOrEmpty(o.TemplateName))
+                    Order order = _currentOrder as Order;
+                    if (!string.IsNullOrEmpty(order.TemplateName))
                     {
-                        return o.TemplateName;
+                        return order.TemplateName;
                     }
                     return Localization.NewOrder;
                 }
@@ -185,9 +185,9 @@ namespace OrderCentral.Xamarin.ViewModels
         {
             if (navigationData is Order)
             {
-                Order o = (Order)navigationData;
-                _currentOrder = (Order)navigationData;
-                if(!string.IsNullOrEmpty(o.TemplateName))
+                Order order = (Order)navigationData;
+                _currentOrder = order;
+                if(!string.IsNullOrEmpty(order.TemplateName))
                 {
                     // Raises a change notification for PageTitle so the template name is shown.
                     PageTitle = "";
@@ -242,17 +242,17 @@ namespace OrderCentral.Xamarin.ViewModels
                 return;
             }
 
-            bool OKToProceed = true;
+            bool okToProceed = true;
 
             // The checks run in order, and the big-quantity warning appears only after the first
             // one is confirmed. The quantity is saved only when both checks pass.
-            OKToProceed = await WarnOnDoubleTap(_selectedItem.ParentItem);
-            if(OKToProceed)
+            okToProceed = await WarnOnDoubleTap(_selectedItem.ParentItem);
+            if(okToProceed)
             {
-                OKToProceed = await WarnOnBigQuantity();
+                okToProceed = await WarnOnBigQuantity();
             }
 
-            if (OKToProceed)
+            if (okToProceed)
             {
                 SaveTemporaryQuantity();
             }

@@ -60,8 +60,8 @@ namespace OrderCentral.Xamarin.ViewModels
                 #endregion
                 // The new order gets the current time as its delivery date and is passed to the
                 // editor as navigation data.
-                Order tempOrder = _orderService.CreateOrder(DateTime.Now).Result;
-                await NavigationService.NavigateToAsync<NewOrderPageViewModel>(tempOrder, false);
+                Order newOrder = _orderService.CreateOrder(DateTime.Now).Result;
+                await NavigationService.NavigateToAsync<NewOrderPageViewModel>(newOrder, false);
                 SelectedOrder = null;
             });
 
@@ -93,7 +93,7 @@ namespace OrderCentral.Xamarin.ViewModels
                 IList<Order> activeOrders = _orderService.GetAllActiveOrders();
                 ObservableCollection<OrderLabelInventoryTitleListItem> newItems = new ObservableCollection<OrderLabelInventoryTitleListItem>();
                 System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.CurrentCulture;
-                foreach (Order o in activeOrders)
+                foreach (Order order in activeOrders)
                 {
                     // The title is the local delivery date formatted as yyyy-MM-dd. When the order
                     // has a template name, that name comes first, followed by a line break and
@@ -101,9 +101,9 @@ namespace OrderCentral.Xamarin.ViewModels
                     newItems.Add(
                         new OrderLabelInventoryTitleListItem
                         {
-                            Title = !string.IsNullOrEmpty(o.TemplateName) ? o.TemplateName + "\n" + o.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci) : o.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
-                            NumberOfRows = o.Rows.Count,
-                            Parent = o
+                            Title = !string.IsNullOrEmpty(order.TemplateName) ? order.TemplateName + "\n" + order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci) : order.DeliveryDate.LocalDateTime.Date.ToString("yyyy-MM-dd", ci),
+                            NumberOfRows = order.Rows.Count,
+                            Parent = order
                         });
                 }
                 OrderLabelInventoryListTitleContainer container = new OrderLabelInventoryListTitleContainer { Items = newItems, TabType = _VisibleTabType };

@@ -571,8 +571,8 @@ namespace OrderCentral.Xamarin.ViewModels
                 // A cancelled or blank name reverts the star without calling the template service.
                 if (!String.IsNullOrEmpty(templateName))
                 {
-                    var orderCreated = await CreateTemplateFromOrder(templateName);
-                    if (orderCreated)
+                    var templateCreated = await CreateTemplateFromOrder(templateName);
+                    if (templateCreated)
                     {
                         await DialogService.ShowAlertAsync(Resources.Localization.OrderSendConfirmationTemplateCreated, Resources.Localization.OrderSendConfirmationTemplateTitle, Resources.Localization.OK);
                         // The name is stored on the confirmation and persisted, so reopening this
@@ -908,31 +908,31 @@ namespace OrderCentral.Xamarin.ViewModels
             foreach (OrderRowConfirmation row in rows)
             {
                 // The label is the item description when one exists, otherwise the raw ItemId.
-                var itemId = row.Item != null && !String.IsNullOrEmpty(row.Item.Description) ? row.Item.Description : row.ItemId;
+                var itemName = row.Item != null && !String.IsNullOrEmpty(row.Item.Description) ? row.Item.Description : row.ItemId;
 
                 // For a NonExistingItem the label becomes the item's own Id, overriding any
                 // description.
                 if (row.Item != null && row.Item is NonExistingItem)
                 {
-                    itemId = row.Item.Id;
+                    itemName = row.Item.Id;
                 }
 
                 // Guards against a null Id from the NonExistingItem case by falling back to the
                 // row's ItemId.
-                if (itemId == null)
+                if (itemName == null)
                 {
-                    itemId = row.ItemId;
+                    itemName = row.ItemId;
                 }
 
                 // Failed rows show the server message as their second line in red; successful rows
                 // show the ItemId in green.
                 if (row.Error)
                 {
-                    warningList.Add(new OrderSendConfirmationListItemViewModel() { FirstRow = itemId, SecondRow = row.Message, Quantity = row.Quantity.ToString(), IconColor = Color.Red });
+                    warningList.Add(new OrderSendConfirmationListItemViewModel() { FirstRow = itemName, SecondRow = row.Message, Quantity = row.Quantity.ToString(), IconColor = Color.Red });
                 }
                 else
                 {
-                    successList.Add(new OrderSendConfirmationListItemViewModel() { FirstRow = itemId, SecondRow = row.ItemId, Quantity = row.Quantity.ToString(), IconColor = Color.Green });
+                    successList.Add(new OrderSendConfirmationListItemViewModel() { FirstRow = itemName, SecondRow = row.ItemId, Quantity = row.Quantity.ToString(), IconColor = Color.Green });
                 }
             }
 

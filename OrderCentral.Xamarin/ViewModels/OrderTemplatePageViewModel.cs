@@ -98,9 +98,9 @@ namespace OrderCentral.Xamarin.ViewModels
             }
 
             // It will be a OrderTemplate
-            OrderTemplate toDell = templateListItem.Parent;
+            OrderTemplate toDelete = templateListItem.Parent;
 
-            await _templateService.DeleteAsync(toDell);
+            await _templateService.DeleteAsync(toDelete);
             // Reloading from the service removes the deleted template from the list and refreshes
             // every row count.
             UpdateItemsList();

@@ -98,14 +98,14 @@ namespace OrderCentral.Xamarin.ViewModels
                 return;
             }
 
-            if (!(item is OrderLabelInventoryTitleListItem castedItem))
+            if (!(item is OrderLabelInventoryTitleListItem titleItem))
             {
                 return;
             }
 
-            if (castedItem.Parent is Order)
+            if (titleItem.Parent is Order)
             {
-                _orderService.DeleteOrder(castedItem.Parent as Order);
+                _orderService.DeleteOrder(titleItem.Parent as Order);
             }
 
             if (_TabType == ConstantDefinitions.TabTypeOngoing)
