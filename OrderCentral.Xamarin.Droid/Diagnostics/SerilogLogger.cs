@@ -5,7 +5,7 @@ using System;
 namespace OrderCentral.Xamarin.Droid.Diagnostics
 {
     /// <summary>
-    /// Adapts the CubLink ILogger interface onto a Serilog logger.
+    /// Adapts the Common.Diagnostics ILogger interface onto a Serilog logger.
     /// </summary>
     public class SerilogLogger : OrderCentral.Xamarin.Common.Diagnostics.ILogger
     {
@@ -17,7 +17,7 @@ namespace OrderCentral.Xamarin.Droid.Diagnostics
         }
 
         /// <summary>
-        /// Maps the six CubLink levels one to one onto Serilog levels; any other value throws,
+        /// Maps the six LogLevel values one to one onto Serilog levels; any other value throws,
         /// including from IsEnabled.
         /// </summary>
         public static Serilog.Events.LogEventLevel ConvertToLogEventLevel(LogLevel logLevel) =>
